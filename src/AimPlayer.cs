@@ -273,7 +273,7 @@ public class AimPlayer : MonoBehaviour
 
     public void Reset(bool full)
     {
-        if (AimGameManager.sInst.gameMode == AimGameManager.eGameMode.EGMS_VERSUS)
+        if (AimGameManager.sInst.gameMode == AimGameManager.eGameMode.EGM_MULTIPLAYER)
         {
             transform.position = startPosition;
         }
@@ -311,7 +311,7 @@ public class AimPlayer : MonoBehaviour
         {
             specialBar = 0;
             specialBarTotal = 0;
-            if (AimGameManager.sInst.gameMode == AimGameManager.eGameMode.EGMS_VERSUS)
+            if (AimGameManager.sInst.gameMode == AimGameManager.eGameMode.EGM_MULTIPLAYER)
             {
                 SetScore(0, false);
             }
@@ -749,7 +749,7 @@ public class AimPlayer : MonoBehaviour
                 float missDist = dist;
                 switch (AimGameManager.sInst.gameMode)
                 {
-                    case AimGameManager.eGameMode.EGMS_VERSUS:
+                    case AimGameManager.eGameMode.EGM_MULTIPLAYER:
                         // In versus mode, a leg ignores the ball outside its angle window. For
                         // player 0 a leg is excluded above 135 degrees or below -90, and player 1
                         // uses the mirrored window.

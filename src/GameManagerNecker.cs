@@ -125,7 +125,7 @@ public class GameManagerNecker : MonoBehaviour
 		{
 			ballsActive++;
 			// Cycles the ball count upward and wraps back to 1.
-			if (ballsActive >= testBall.Length)
+			if (ballsActive > testBall.Length)
 			{
 				ballsActive = 1;
 			}

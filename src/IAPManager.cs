@@ -932,7 +932,7 @@ public class IAPManager : MonoBehaviour
 
     #region Save and Load coins
 
-    void OnApplicationExit()
+    void OnApplicationQuit()
     {
         Serialize();
     }

@@ -37,6 +37,18 @@ public class LinearAnimator : MonoBehaviour
         EAA_ALPHA,
         EAA_IMAGE_FILL
     }
+
+    /// <summary>
+    /// Names for animatorSets indices, for objects whose sets follow this order (ReportController).
+    /// Pass as (int).
+    /// </summary>
+    public enum eMoveIndex
+    {
+        MI_MOVEMENT = 0,
+        MI_MOVEMENT_REVERSE = 1,
+        MI_SECONDARY_MOVEMENT = 2,
+        MI_TERTIARY_MOVEMENT = 3
+    }
     #endregion
 
 

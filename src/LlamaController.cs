@@ -84,8 +84,32 @@ public class LlamaController : MonoBehaviour
 
 	void Update () 
 	{
+		for (int i = 0; i < keys.Length; i++)
+		{
+			if (Input.GetButtonDown(keys[i]))
+			{
+				keyDownTime[i] = Time.time;
+			}
+			// Held past KEY_HELD_TIME: the hold starts (retried each frame until the floor marks it held).
+			else if (Input.GetButton(keys[i]) && !keyHeld[i] && Time.time - keyDownTime[i] > KEY_HELD_TIME)
+			{
+				KeyHoldStart(i);
+			}
+			else if (Input.GetButtonUp(keys[i]))
+			{
+				if (keyHeld[i])
+				{
+					keyHeld[i] = false;
+					KeyHoldReleased(i);
+				}
+				else
+				{
+					KeyTapped(i);
+				}
+			}
+		}
 
-
+		OrientationControl();
 	}
 
 	void LateUpdate () 

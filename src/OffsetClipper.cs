@@ -15,7 +15,7 @@ public class OffsetClipper : MonoBehaviour {
 	{
 		foreach (GameObject go in targetObjects)
 		{
-			go.SetActive(Mathf.Abs(transform.position.x - transform.position.x) < xOffsetLimit);
+			go.SetActive(Mathf.Abs(transform.position.x - referencePoint.transform.position.x) < xOffsetLimit);
 		}
 	}
 }

@@ -70,11 +70,11 @@ public class ReportController : MonoBehaviour
 	}
 	public void PunchText()
 	{
-		la.StartAnimator(LinearAnimator.eMoveIndex.MI_SECONDARY_MOVEMENT, LinearAnimator.eAnimateAxis.EAA_SCALE, Settings.sInst.CR_PunchDuration, flipped);
+		la.StartAnimator((int)LinearAnimator.eMoveIndex.MI_SECONDARY_MOVEMENT, LinearAnimator.eAnimateAxis.EAA_SCALE, Settings.sInst.CR_PunchDuration, flipped);
 	}
 	public void FlashText()
 	{
-		la.StartAnimator(LinearAnimator.eMoveIndex.MI_TERTIARY_MOVEMENT, LinearAnimator.eAnimateAxis.EAA_ALPHA, Settings.sInst.CR_FlashDuration, false);
+		la.StartAnimator((int)LinearAnimator.eMoveIndex.MI_TERTIARY_MOVEMENT, LinearAnimator.eAnimateAxis.EAA_ALPHA, Settings.sInst.CR_FlashDuration, false);
 	}
 	public void ForceOff()
 	{
@@ -90,7 +90,7 @@ public class ReportController : MonoBehaviour
 	}
 	public void ForceIn()
 	{
-		la.Finish(LinearAnimator.eMoveIndex.MI_MOVEMENT);
+		la.Finish((int)LinearAnimator.eMoveIndex.MI_MOVEMENT);
 	}
 	public bool IsActive()
 	{
@@ -103,7 +103,7 @@ public class ReportController : MonoBehaviour
 		switch (state)
 		{
 		case eState.ES_IN:
-			la.StartAnimator(LinearAnimator.eMoveIndex.MI_MOVEMENT, LinearAnimator.eAnimateAxis.EAA_X, Settings.sInst.CR_slideInDuration, flipped);
+			la.StartAnimator((int)LinearAnimator.eMoveIndex.MI_MOVEMENT, LinearAnimator.eAnimateAxis.EAA_X, Settings.sInst.CR_slideInDuration, flipped);
 			break;
 		case eState.ES_ON:
 			// Entering ON with a message already queued skips straight to the slide out.
@@ -113,7 +113,7 @@ public class ReportController : MonoBehaviour
 			}
 			break;
 		case eState.ES_OUT:
-			la.StartAnimator(LinearAnimator.eMoveIndex.MI_MOVEMENT_REVERSE, LinearAnimator.eAnimateAxis.EAA_X, Settings.sInst.CR_slideInDuration, flipped);
+			la.StartAnimator((int)LinearAnimator.eMoveIndex.MI_MOVEMENT_REVERSE, LinearAnimator.eAnimateAxis.EAA_X, Settings.sInst.CR_slideInDuration, flipped);
 			break;
 		case eState.ES_OFF:
 			// SetState(ES_IN) runs before the text and duration are copied; nextText must be

@@ -499,7 +499,7 @@ public class ScreenManager : MonoBehaviour
             MessageManager.sInst.QueueMessage(Localization.GetText("#ERROR_ADVERT_FAIL"));
         }
 
-        UnityAnalyticsIntegration.Track("ContinueAdRequested");
+        UnityAnalyticsIntegration.Track("ContinueAdRequested", null);
 	}
 
     /// <summary>
@@ -510,7 +510,7 @@ public class ScreenManager : MonoBehaviour
     {
         if (rewardPlayer)
         {
-            UnityAnalyticsIntegration.Track("ContinueAdViewCompleted");
+            UnityAnalyticsIntegration.Track("ContinueAdViewCompleted", null);
             // The continue is counted before the restart transition, so RestartRound sees the new
             // value.
             AimGameManager.sInst.continues++;
@@ -519,7 +519,7 @@ public class ScreenManager : MonoBehaviour
         }
         else
         {
-            UnityAnalyticsIntegration.Track("ContinueAdViewFailed");
+            UnityAnalyticsIntegration.Track("ContinueAdViewFailed", null);
             Action_FinalResultsExit();
         }
     }
@@ -625,7 +625,7 @@ public class ScreenManager : MonoBehaviour
 		}
 		else
 		{
-			SerializeSystem.Serialize();
+			SerializeSystem.Serialize(true);
 			HideScreenSingle(eScreens.ES_SETTINGS);
 			HideScreenSingle(eScreens.ES_POPUP_BACKGROUND_CREST);
 			SetCurrentScreen(eScreens.ES_MAIN_MENU);
@@ -722,7 +722,7 @@ public class ScreenManager : MonoBehaviour
 
 		// Progress is saved before the game starts. The coin display is hidden immediately so it
 		// does not stay on top of the game behind the independent flag.
-		SerializeSystem.Serialize();
+		SerializeSystem.Serialize(true);
         HideScreenSingle(eScreens.ES_COINS);
         ShowScreen(eScreens.ES_MAIN_GAME, true);
 		SoundManager.sInst.PlayMusic("LL_Game_Music");
@@ -748,7 +748,7 @@ public class ScreenManager : MonoBehaviour
         if (transitioning) { return; }
         SetTransitionOnCallback(Action_NextRoundCallback);
 
-        SerializeSystem.Serialize();
+        SerializeSystem.Serialize(true);
 
         ShowScreen(eScreens.ES_MAIN_GAME, true);
     }
