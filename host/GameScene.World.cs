@@ -441,7 +441,14 @@ namespace Host
         FingerDrag WorldFingerDrag()
         {
             FingerDrag fd = root.GetComponentInChildren<FingerDrag>(true);
-            if (fd == null) fd = Obj("FingerDrag", wRoot, typeof(FingerDrag)).GetComponent<FingerDrag>();
+            if (fd == null)
+            {
+                // Added without Kit's serialized defaults: Kit.SerializedDefaults (SceneKit.cs) tries
+                // to construct FingerDrag's float[,] histories (Unity leaves multi-dimensional arrays
+                // unserialized, so they stay null until Start).
+                fd = Obj("FingerDrag", wRoot).AddComponent<FingerDrag>();
+                fd.limiter = new FingerDrag.VelLimiter[0];
+            }
             fd.canvas = canvas != null ? canvas.GetComponent<Canvas>() : null;
             fd.cam = null;
             fd.maxFingers = 16;
@@ -631,7 +638,7 @@ namespace Host
             tla.animatorSets = new[] { WAnimSet(WPulse(1.2f), 1f), WAnimSet(WPulse(1.4f), 1f) };
 
             wSurvivalGoal = UI("SurvivalGoal", hudRoot, 1100, 560, 160, 60);
-            Txt("SurvivalGoalLabel", wSurvivalGoal, "#SURVIVAL_GOAL_HUD", 0, 0, 100, 60);
+            UI("SurvivalGoalIcon", wSurvivalGoal, 0, 0, 60, 60, typeof(Image));
             wSurvivalGoalCount = Txt("SurvivalGoalCount", wSurvivalGoal, "", 100, 0, 60, 60);
             Add<LinearAnimator>(wSurvivalGoalCount.gameObject).animatorSets = new[] { WAnimSet(WPulse(1.5f), 1f) };
             wSurvivalGoal.SetActive(false);
@@ -869,7 +876,7 @@ namespace Host
             StringBuilder sb = new StringBuilder();
             bool mp = g.gameMode == AimGameManager.eGameMode.EGM_MULTIPLAYER;
             Settings st = Settings.sInst;
-            sb.Append("game: " + g.gameState + " " + (mp ? "2P" : "1P") + " in " + g.levelData.name + ", state time " + WF(g.stateTime));
+            sb.Append((mp ? "match: " : "survival: ") + g.levelData.name + ", " + g.gameState + " for " + WF(g.stateTime) + "s");
             if (mp) sb.AppendLine(", score " + (int)g.players[0].score + "-" + (int)g.players[1].score + " (to " + g.scoreToWin + ")" + (g.useBails ? ", bales on" : ""));
             else sb.AppendLine(", round " + (g.round + 1) + ", collected " + g.players[0].collected + "/" + (st != null ? st.collectToWin : 0) + ", time left " + WF(g.gameTime) + ", continues " + g.continues);
 
@@ -886,6 +893,7 @@ namespace Host
                 AimPlayer pl = g.players[p];
                 if (pl == null || !pl.gameObject.activeInHierarchy) continue;
                 object bar = GetField(pl, "specialBar");
+                string jump = "" + GetField(pl, "jumping");
                 Animator a = pl.__llama != null ? pl.__llama.GetComponent<Animator>() : null;
                 string anim = "";
                 if (a != null)
@@ -897,7 +905,7 @@ namespace Host
                 }
                 sb.AppendLine("P" + (p + 1) + ": " + pl.GetLlamaName() + (pl.currentCostume != "" ? " in " + pl.currentCostume : "") + " at " + WV(pl.transform.position) +
                     ", special " + (bar is float ? WF((float)bar * 100) + "%" : "?") + ", combo " + pl.comboLogger.hitCount + " (best " + pl.comboLogger.bestCombo + ")" +
-                    (pl.arrow != null && pl.arrow.gameObject.activeSelf ? ", ball in reach" : "") + (anim != "" ? ", anim " + anim : ""));
+                    (pl.arrow != null && pl.arrow.gameObject.activeSelf ? ", ball in reach" : "") + (jump != "EJS_OFF" ? ", " + jump.Replace("EJS_", "").ToLowerInvariant().Replace('_', ' ') : "") + (anim != "" ? ", anim " + anim : ""));
             }
 
             if (g.levelData.bails.Length > 0 && mp && g.useBails)
@@ -926,8 +934,9 @@ namespace Host
             if (g.roundStartAnim != null && g.roundStartAnim.gameObject.activeInHierarchy && g.roundStartAnim.GetCurrentAnimatorStateInfo(0).IsName("RoundStart_Countdown")) anims.Add("countdown");
             if (g.goalAnim != null && g.goalAnim.gameObject.activeInHierarchy)
             {
-                if (g.goalAnim.GetCurrentAnimatorStateInfo(0).IsName("GoalAnim_Goal")) anims.Add("GOAL! (" + (g.goalAnim.GetBool("IsPlayer1") ? "P1" : "P2") + ")");
-                if (g.goalAnim.GetCurrentAnimatorStateInfo(0).IsName("GoalAnim_OwnGoal")) anims.Add("OWN GOAL! (" + (g.goalAnim.GetBool("IsPlayer1") ? "P1" : "P2") + ")");
+                string side = " (banner IsPlayer1=" + g.goalAnim.GetBool("IsPlayer1").ToString().ToLowerInvariant() + ")";
+                if (g.goalAnim.GetCurrentAnimatorStateInfo(0).IsName("GoalAnim_Goal")) anims.Add("goal banner" + side);
+                if (g.goalAnim.GetCurrentAnimatorStateInfo(0).IsName("GoalAnim_OwnGoal")) anims.Add("own goal banner" + side);
             }
             if (CameraShake.sInst != null && (float)GetField(CameraShake.sInst, "timeLeft") > 0) anims.Add("camera shaking");
             if (anims.Count > 0) sb.AppendLine("on screen: " + string.Join(", ", anims));

@@ -532,6 +532,8 @@ namespace Host
             {
                 sb.AppendLine("message: " + mm.transform.Find("MessageText").GetComponent<TextAccessor>().text);
             }
+            object music = GetField(SoundManager.sInst, "currMusicTrack");
+            sb.AppendLine("sound: " + (agm.soundActive ? "on" : "off") + ", music: " + (music != null && ((AudioSource)music).isPlaying ? ((AudioSource)music).name : "none"));
             sb.AppendLine("game: " + agm.gameState + ", " + agm.gameMode + (Time.timeScale == 0 ? ", time frozen" : ""));
             if (agm.gameState != AimGameManager.eGameState.EGS_OFF && agm.gameState != AimGameManager.eGameState.EGS_UNINITIALISED) sb.Append(DescribeWorld());
             return sb.ToString();

@@ -109,19 +109,26 @@ namespace Host
     /// <summary>
     /// The physics engine's part for bodies on the floor (nothing is simulated): each physics step
     /// it sends OnCollisionStay with the floor to every listed body that rests on it, that is, one
-    /// not moving up; a jump or hop lifts a body off, and one that lands on the floor again
-    /// (OnCollisionEnter, the host's collide) stops moving up.
+    /// not moving up. A jump or hop lifts a body off; it lands (stops moving up) after the flight
+    /// that its upward speed and the gravity give, or at once when the host collides it with the
+    /// floor (OnCollisionEnter).
     /// </summary>
     public class FloorContact : MonoBehaviour
     {
         public Rigidbody[] bodies = new Rigidbody[0];
+        float[] landAt = new float[0];
 
         public bool Resting(Rigidbody rb) { return rb.velocity.y <= 0; }
 
         void FixedUpdate()
         {
-            foreach (Rigidbody rb in bodies)
+            if (landAt.Length != bodies.Length) landAt = new float[bodies.Length];
+            for (int i = 0; i < bodies.Length; i++)
             {
+                Rigidbody rb = bodies[i];
+                if (Resting(rb)) landAt[i] = 0;
+                else if (landAt[i] == 0) landAt[i] = Time.time + 2 * rb.velocity.y / Mathf.Max(0.1f, -Physics.gravity.y);
+                else if (Time.time >= landAt[i]) Land(rb);
                 if (rb.gameObject.activeInHierarchy && Resting(rb))
                     Engine.SendMessage(rb.gameObject, "OnCollisionStay", new Collision(gameObject, -rb.velocity, rb.position, Vector3.up), true);
             }
@@ -129,8 +136,9 @@ namespace Host
 
         void OnCollisionEnter(Collision c)
         {
-            Rigidbody rb = c.rigidbody;
-            if (rb != null && Array.IndexOf(bodies, rb) >= 0 && rb.velocity.y > 0) rb.velocity = new Vector3(rb.velocity.x, 0, rb.velocity.z);
+            if (c.rigidbody != null && Array.IndexOf(bodies, c.rigidbody) >= 0) Land(c.rigidbody);
         }
+
+        static void Land(Rigidbody rb) { if (rb.velocity.y > 0) rb.velocity = new Vector3(rb.velocity.x, 0, rb.velocity.z); }
     }
 }

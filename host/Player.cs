@@ -34,7 +34,7 @@ namespace Host
         }
 
         /// <summary>A fresh start of the player, as a new process: statics, engine, services.</summary>
-        public void Start(int scene)
+        public void Start(int scene, bool serverOnline = true)
         {
             ResetStatics();
             Engine.Reset();
@@ -45,11 +45,15 @@ namespace Host
             PreviewLabs.PlayerPrefs.StandInClearCache();
             PlayFab.StandInServer.Reset();
             PlayFab.StandInServer.DataFolder = dataFolder;
+            PlayFab.StandInServer.Online = serverOnline;
             Prime31.IAP.StandInReset();
             Heyzap.HZIncentivizedAd.StandInReset();
             UnityEngine.Random.seed = 12345;
             Engine.levelCount = SceneNames.Length;
             Engine.sceneLoader = Load;
+            // Loader counts the scenes it has loaded from the first; a player started on a later
+            // scene counts from there.
+            Loader.levelNo = scene;
             Load(scene);
             Frames(1);
         }
@@ -253,9 +257,22 @@ namespace Host
         public static List<string> Texts(GameObject root)
         {
             List<string> texts = new List<string>();
-            foreach (Text t in root.GetComponentsInChildren<Text>()) if (t.enabled && t.text != "") texts.Add(t.text.Replace("\n", " "));
-            foreach (TMPro.TMP_Text t in root.GetComponentsInChildren<TMPro.TMP_Text>()) if (t.enabled && t.text != "") texts.Add(t.text.Replace("\n", " "));
+            foreach (Text t in root.GetComponentsInChildren<Text>()) if (t.enabled && t.text != "" && Visible(t)) texts.Add(t.text.Replace("\n", " "));
+            foreach (TMPro.TMP_Text t in root.GetComponentsInChildren<TMPro.TMP_Text>()) if (t.enabled && t.text != "" && Visible(t)) texts.Add(t.text.Replace("\n", " "));
             return texts;
+        }
+
+        /// <summary>Inside every scroll view above it (a scroll view masks what is off its pages).</summary>
+        static bool Visible(Component c)
+        {
+            RectTransform rt = c.transform as RectTransform;
+            if (rt == null) return true;
+            Vector2 centre = rt.WorldRect().center;
+            for (Transform t = c.transform.parent; t != null; t = t.parent)
+            {
+                if (t.GetComponent<ScrollRect>() != null && !((RectTransform)t).WorldRect().Contains(centre)) return false;
+            }
+            return true;
         }
 
         /// <summary>The names of the clickable objects under an object: active, interactable buttons and toggles.</summary>

@@ -30,6 +30,7 @@ namespace Host
             int scene = 0;
             int width = 1280, height = 720;
             string data = Path.Combine(Directory.GetCurrentDirectory(), "data");
+            bool online = true;
             for (int i = 0; i < args.Length; i++)
             {
                 switch (args[i])
@@ -41,13 +42,14 @@ namespace Host
                         height = int.Parse(wh[1]);
                         break;
                     case "--data": data = args[++i]; break;
+                    case "--offline": online = false; break;
                     default:
-                        Console.WriteLine("usage: host [--scene 0|1|2] [--size WxH] [--data FOLDER]\n" + Help);
+                        Console.WriteLine("usage: host [--scene 0|1|2] [--size WxH] [--data FOLDER] [--offline]\n" + Help);
                         return 2;
                 }
             }
             Player player = new Player(data, width, height);
-            player.Start(scene);
+            player.Start(scene, online);
             Console.Write(player.Describe());
             string line;
             while ((line = Console.ReadLine()) != null)

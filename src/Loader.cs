@@ -7,7 +7,7 @@ public class Loader : MonoBehaviour
 	public static void NextMode()
 	{
 		// Wraps back to scene 0 after the last scene in the build.
-		levelNo = ((Application.loadedLevel + 1) % Application.levelCount);
+		levelNo = ((levelNo + 1) % Application.levelCount);
 		Application.LoadLevel(levelNo);
 	}
 }

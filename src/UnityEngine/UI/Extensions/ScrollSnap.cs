@@ -175,22 +175,23 @@ namespace UnityEngine.UI.Extensions
 
         public void NextScreen()
         {
-            // Uses the 1-based current page, so _positions[CurrentScreen()] is the following page.
-            if (CurrentScreen() < _screens)
+            // CurrentScreen is 0-based, so the following page is _positions[CurrentScreen() + 1],
+            // and its 1-based dot is CurrentScreen() + 2.
+            if (CurrentScreen() < _screens - 1)
             {
                 _lerp = true;
-                _lerp_target = _positions[CurrentScreen()];
-                ChangeBulletsInfo(CurrentScreen());
+                _lerp_target = _positions[CurrentScreen() + 1];
+                ChangeBulletsInfo(CurrentScreen() + 2);
             }
         }
 
         public void PreviousScreen()
         {
-            if (CurrentScreen() > 1)
+            if (CurrentScreen() > 0)
             {
                 _lerp = true;
-                _lerp_target = _positions[CurrentScreen() - 2];
-                ChangeBulletsInfo(CurrentScreen() - 1);
+                _lerp_target = _positions[CurrentScreen() - 1];
+                ChangeBulletsInfo(CurrentScreen());
             }
         }
 
