@@ -9,7 +9,7 @@
 // Names a host command can use (see DescribeWorld for the live state):
 //   players: Player1, Player2; balls: BALL_FOOTBALL(Clone), BALL_BEACHBALL(Clone);
 //   level: <ARENA>(Clone) with Floor, WallLeft, WallRight, Ceiling, Goal0 (player 1's goal, left),
-//   Goal1 (player 2's goal, right), GoalPost0/1, Bale0..Bale3 (2P arenas), Sheep0..Sheep5 (1P arenas);
+//   Goal1 (player 2's goal, right), GoalPost0/1, Bale0..Bale3 (2P arenas), Sheep0..Sheep7 (1P arenas);
 //   save zones: SaveZone1/2, SuperSaveZone1/2; on-screen buttons: P1Left P1Right P1Kick P1Jump,
 //   P2Left P2Right P2Kick P2Jump (2P), SoloLeft SoloRight SoloKick SoloJump (1P).
 using System;
@@ -17,7 +17,6 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Text;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using static Host.Kit;
 
@@ -322,7 +321,7 @@ namespace Host
             else
             {
                 // Sheep pickups in the air across the pitch, hidden until AimGameManager enables them.
-                Vector2[] slots = { new Vector2(-6, 4), new Vector2(-3.5f, 7), new Vector2(-1, 9), new Vector2(1.5f, 6.5f), new Vector2(4, 8), new Vector2(6.5f, 4.5f) };
+                Vector2[] slots = { new Vector2(-6, 4), new Vector2(-3.5f, 7), new Vector2(-1, 9), new Vector2(1.5f, 6.5f), new Vector2(4, 8), new Vector2(6.5f, 4.5f), new Vector2(-5, 10), new Vector2(5.5f, 10.5f) };
                 ldm.singlePickups = new Pickup[slots.Length];
                 for (int s = 0; s < slots.Length; s++)
                 {
@@ -931,12 +930,20 @@ namespace Host
             }
 
             List<string> anims = new List<string>();
+            if (!mp && g.timerText != null && g.timerText.GetComponent<LinearAnimator>().AnimationsActive() > 0) anims.Add("timer pulsing");
             if (g.roundStartAnim != null && g.roundStartAnim.gameObject.activeInHierarchy && g.roundStartAnim.GetCurrentAnimatorStateInfo(0).IsName("RoundStart_Countdown")) anims.Add("countdown");
             if (g.goalAnim != null && g.goalAnim.gameObject.activeInHierarchy)
             {
                 string side = " (banner IsPlayer1=" + g.goalAnim.GetBool("IsPlayer1").ToString().ToLowerInvariant() + ")";
                 if (g.goalAnim.GetCurrentAnimatorStateInfo(0).IsName("GoalAnim_Goal")) anims.Add("goal banner" + side);
                 if (g.goalAnim.GetCurrentAnimatorStateInfo(0).IsName("GoalAnim_OwnGoal")) anims.Add("own goal banner" + side);
+            }
+            foreach (GameObject fl in g.GetComponent<ScoreFloaterManager>().floaters)
+            {
+                if (fl != null && fl.activeInHierarchy && fl.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("Floater_Play"))
+                {
+                    anims.Add("floater " + fl.transform.GetChild(0).GetComponent<TextAccessor>().text + " at " + WV(fl.transform.position));
+                }
             }
             if (CameraShake.sInst != null && (float)GetField(CameraShake.sInst, "timeLeft") > 0) anims.Add("camera shaking");
             if (anims.Count > 0) sb.AppendLine("on screen: " + string.Join(", ", anims));

@@ -340,11 +340,11 @@ namespace Host
             GameObject transition = UI("Transition", canvas, 0, 0, 1280, 720, typeof(Image));
             AnimatorState covered = State("TransitionCovered", 0.1f);
             covered.behaviours.Add(ScriptableObject.CreateInstance<TransitionTriggerOn>());
-            AnimatorState cleared = State("TransitionCleared", 0.1f);
+            AnimatorState cleared = State("Transition_Off", 0.1f);
             cleared.behaviours.Add(ScriptableObject.CreateInstance<TransitionTriggerOff>());
             sm.transitionScreen = Anim(transition, Controller("Transition", new string[0],
                 State("TransitionIdle", 1f), State("TransitionIn", 0.4f, "TransitionIn", "TransitionCovered"), covered,
-                State("TransitionOut", 0.4f, "TransitionOut", "TransitionCleared"), cleared));
+                State("TransitionOut", 0.4f, "TransitionOut", "Transition_Off"), cleared));
             transition.SetActive(false);
 
             // The message box: shown on Show, back to MessageIdle when done
@@ -485,7 +485,7 @@ namespace Host
             // The coin display and its shop button
             GameObject coins = Screen(ScreenManager.eScreens.ES_COINS);
             CoinsManager cm = Add<CoinsManager>(coins);
-            cm.coinsText = Add<NumberText>(Txt("CoinsText", coins, "", 1000, 660).gameObject);
+            cm.coinsText = Add<NumberText>(Txt("CoinsText", coins, "0", 1000, 660).gameObject);
             cm.buyCoinPackButton = Btn("BtnCoins", coins, sm, "Action_ShowCoinPackBuyPage", 1200, 660, 60, 60);
 
             // Coin packs: one button each, from a prefab, with the pack's icon
@@ -523,10 +523,14 @@ namespace Host
                 if (!screens[i].activeInHierarchy) continue;
                 List<string> texts = Player.Texts(screens[i]);
                 List<string> buttons = Player.Buttons(screens[i]);
+                // The purchase popups show the item's picture: its name stands for it.
+                if (i >= (int)ScreenManager.eScreens.ES_PURCHASE_BUY && i <= (int)ScreenManager.eScreens.ES_PURCHASE_BOUGHT)
+                    foreach (RawImage ri in screens[i].GetComponentsInChildren<RawImage>()) if (ri.texture != null) texts.Add("image " + ri.texture.name);
                 if (texts.Count == 0 && buttons.Count == 0) continue;
                 sb.AppendLine("  " + (ScreenManager.eScreens)i + ": " + string.Join(" | ", texts) + (buttons.Count > 0 ? "   [" + string.Join(", ", buttons) + "]" : ""));
             }
-            sb.AppendLine("coins: " + IAPManager.instance.Coins + (IAPManager.instance.storedCoins > 0 ? " (" + IAPManager.instance.storedCoins + " not synced)" : ""));
+            sb.AppendLine("coins: " + IAPManager.instance.Coins + (IAPManager.instance.storedCoins > 0 ? " (" + IAPManager.instance.storedCoins + " not synced)" : "")
+                + "   rewards: goal " + settings.multiplayerGoalBonus + ", video " + settings.videoCoinReward + ", round won " + settings.survivalRoundWinBonus);
             MessageManager mm = MessageManager.sInst;
             if (mm != null && !mm.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("MessageIdle"))
             {

@@ -116,17 +116,43 @@ namespace Host
 
         // ------------------------------------------------------------------ finding objects
 
-        /// <summary>The live object of that name: an active one first, else any.</summary>
+        /// <summary>The live object of that name: an active one first, else any. "NAME#n" is the
+        /// n-th match (from 0, active ones first), "Parent/NAME" one whose parent has that name.</summary>
         public GameObject Find(string name)
         {
-            GameObject inactive = null;
+            List<GameObject> found = FindAll(name, out int index);
+            return index < found.Count ? found[index] : null;
+        }
+
+        static List<GameObject> FindAll(string spec, out int index)
+        {
+            index = 0;
+            int hash = spec.LastIndexOf('#');
+            if (hash > 0 && int.TryParse(spec.Substring(hash + 1), NumberStyles.None, CultureInfo.InvariantCulture, out index)) spec = spec.Substring(0, hash);
+            else index = 0;
+            int slash = spec.LastIndexOf('/');
+            string parent = slash > 0 ? spec.Substring(0, slash) : null, name = slash > 0 ? spec.Substring(slash + 1) : spec;
+            List<GameObject> active = new List<GameObject>(), inactive = new List<GameObject>();
             foreach (GameObject go in Engine.LiveObjects())
             {
                 if (go.name != name) continue;
-                if (go.activeInHierarchy) return go;
-                if (inactive == null) inactive = go;
+                if (parent != null && (go.transform.parent == null || go.transform.parent.name != parent)) continue;
+                (go.activeInHierarchy ? active : inactive).Add(go);
             }
-            return inactive;
+            active.AddRange(inactive);
+            return active;
+        }
+
+        /// <summary>The shortest name Find resolves to this object: NAME, Parent/NAME or Parent/NAME#n.</summary>
+        public static string Address(GameObject go)
+        {
+            string name = go.name;
+            List<GameObject> all = FindAll(name, out _);
+            if (all[0] == go && (all.Count == 1 || !all[1].activeInHierarchy)) return name;
+            if (go.transform.parent == null) return name + "#" + FindAll(name, out _).IndexOf(go);
+            name = go.transform.parent.name + "/" + name;
+            int n = FindAll(name, out _).IndexOf(go);
+            return n == 0 ? name : name + "#" + n;
         }
 
         // ------------------------------------------------------------------ input
@@ -225,10 +251,13 @@ namespace Host
             Frames(1);
         }
 
+        /// <summary>An object that can touch: active, and its collider (if any) enabled.</summary>
         GameObject Need(string name)
         {
             GameObject go = Find(name);
-            if (go == null) throw new ArgumentException("no object named " + name);
+            if (go == null || !go.activeInHierarchy) throw new ArgumentException("no active object named " + name);
+            Collider c = go.GetComponent<Collider>();
+            if (c != null && !c.enabled) throw new ArgumentException(name + "'s collider is off");
             return go;
         }
 
@@ -275,12 +304,12 @@ namespace Host
             return true;
         }
 
-        /// <summary>The names of the clickable objects under an object: active, interactable buttons and toggles.</summary>
+        /// <summary>The names of the clickable objects under an object (active, interactable buttons and toggles), as Find takes them.</summary>
         public static List<string> Buttons(GameObject root)
         {
             List<string> names = new List<string>();
-            foreach (Selectable s in root.GetComponentsInChildren<Selectable>()) if (s.IsInteractable() && s.enabled) names.Add(s.name);
-            foreach (EventTrigger e in root.GetComponentsInChildren<EventTrigger>()) if (e.enabled) names.Add(e.name);
+            foreach (Selectable s in root.GetComponentsInChildren<Selectable>()) if (s.IsInteractable() && s.enabled) names.Add(Address(s.gameObject));
+            foreach (EventTrigger e in root.GetComponentsInChildren<EventTrigger>()) if (e.enabled) names.Add(Address(e.gameObject));
             return names;
         }
     }

@@ -11,7 +11,8 @@ namespace Host
     {
         const string Help = @"commands (one a line):
   frames N | wait SECONDS          run N frames (1/60 s each) or that many seconds
-  click NAME                       click the UI object of that name (button, toggle, trigger)
+  click NAME                       click the UI object of that name (button, toggle, trigger);
+                                   NAME#2 is the third of that name, Parent/NAME one under that parent
   key NAME | press NAME | release NAME   tap, hold or release a key (q, space, [, escape, joystick 1 button 0)
   axis NAME VALUE                  set an input axis (A1_Horizontal, A2_Horizontal)
   mouse down|move|up X Y           the mouse at a screen point
