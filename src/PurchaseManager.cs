@@ -124,10 +124,10 @@ public class PurchaseManager : MonoBehaviour {
 				{ "Item", currentPurchaseItem.itemName }
 			});
 
-			IAPManager.instance.BuyItem(sInst.currentPurchaseItem.playfabID, SuccessfulPurchase, OnPurchaseFail);
-
 			buyButton.SetActive(false);
 			buySpinner.SetActive(true);
+
+			IAPManager.instance.BuyItem(sInst.currentPurchaseItem.playfabID, SuccessfulPurchase, OnPurchaseFail);
 		}
 	}
 

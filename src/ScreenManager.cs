@@ -981,8 +981,6 @@ public class ScreenManager : MonoBehaviour
     /// </summary>
     public void Action_ShowCoinPackBuyPage()
     {
-        InitCoinBuyPage();
-
         Action OnSuccess = () =>
         {
             ShowScreenSingle(eScreens.ES_COIN_PACK_BUY);
@@ -990,6 +988,7 @@ public class ScreenManager : MonoBehaviour
             ShowScreenSingle(eScreens.ES_BACK_SET);
             HideScreenSingle(eScreens.ES_SELECT_SET);
             PurchaseManager.sInst.UpdateIAPs();
+            InitCoinBuyPage();
         };
 
         Action<PlayFabError> OnFailure = (e) =>

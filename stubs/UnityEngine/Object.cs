@@ -14,7 +14,12 @@ namespace UnityEngine
         [NonSerialized] readonly int instanceId = ++lastId;
         static int lastId;
 
-        public string name { get { return m_Name; } set { m_Name = value ?? ""; } }
+        // A component's name is its GameObject's, as in Unity.
+        public string name
+        {
+            get { Component c = this as Component; return c != null && !ReferenceEquals(c.gameObject, null) ? c.gameObject.name : m_Name; }
+            set { Component c = this as Component; if (c != null && !ReferenceEquals(c.gameObject, null)) c.gameObject.name = value; else m_Name = value ?? ""; }
+        }
         public HideFlags hideFlags { get; set; }
 
         public int GetInstanceID() { return instanceId; }
