@@ -167,12 +167,15 @@ namespace Host
                 State("GoalAnim_OwnGoal", 2f, "OwnGoal", "GoalAnim_Idle"));
             // The llama rig. Triggers as AimPlayer sets them; its hit clips are entered by CrossFade
             // and the flip by Play; the walk clip sends WalkForward/WalkBackward to PlayerHelper.
-            // (The stand-in enters states by trigger or by name only: the Speed float, the Jumping,
-            // PlayerWon and PlayerLost bools are kept but drive no transition.)
+            // The Speed float (forward > 0) walks from idle or the other walk, so that jumps and kicks
+            // play out, and the PlayerWon/PlayerLost bools pose from any state, as the controller's
+            // parameter transitions do.
+            Func<float, Func<Animator, bool>> walk = sign => a => sign * a.GetFloat("Speed") > 0.1f && !a.GetBool("PlayerWon") && !a.GetBool("PlayerLost")
+                && Array.Exists(new[] { "Llamas_Idle", "Llama_Walk", "Llama_Walk_Back" }, n => a.GetCurrentAnimatorStateInfo(0).IsName(n));
             cLlama = Controller("Llama", new[] { "Speed", "VerticalVel", "Jumping", "PlayerWon", "PlayerLost" },
                 WLoop(State("Llamas_Idle", 1f)),
-                WLoop(State("Llama_Walk", 0.8f)).Event(0.2f, "WalkForward").Event(0.6f, "WalkForward"),
-                WLoop(State("Llama_Walk_Back", 0.8f)).Event(0.2f, "WalkBackward").Event(0.6f, "WalkBackward"),
+                WWhen(State("Llama_Walk", 0.8f), walk(1)).Event(0.2f, "WalkForward").Event(0.6f, "WalkForward"),
+                WWhen(State("Llama_Walk_Back", 0.8f), walk(-1)).Event(0.2f, "WalkBackward").Event(0.6f, "WalkBackward"),
                 State("Llama_Jump_Start", 0.15f, "JumpStart", "Llama_Jump_Air"),
                 WLoop(State("Llama_Jump_Air", 0.5f)),
                 State("Llama_Jump_Land", 0.15f, "JumpEnd", "Llamas_Idle"),
@@ -180,8 +183,8 @@ namespace Host
                 State("llama_Back_Leg_Kick", 0.35f, null, "Llamas_Idle"),
                 State("llama_Front_Leg_Kick", 0.35f, null, "Llamas_Idle"),
                 State("Llama_Special_Flip", 0.8f, null, "Llamas_Idle"),
-                WLoop(State("Llama_Win", 1f)),
-                WLoop(State("Llama_Lose", 1f)));
+                WWhen(State("Llama_Win", 1f), a => a.GetBool("PlayerWon")),
+                WWhen(State("Llama_Lose", 1f), a => a.GetBool("PlayerLost")));
             foreach (AnimatorControllerParameter p in cLlama.parameters)
             {
                 if (p.name == "Speed" || p.name == "VerticalVel") p.type = AnimatorControllerParameterType.Float;
@@ -193,6 +196,14 @@ namespace Host
         {
             s.loop = true;
             return s;
+        }
+
+        /// <summary>A looping state held while the condition holds, then left to idle.</summary>
+        static AnimatorState WWhen(AnimatorState s, Func<Animator, bool> when)
+        {
+            s.when = when;
+            s.next = "Llamas_Idle";
+            return WLoop(s);
         }
 
         // ------------------------------------------------------------------ balls
@@ -270,6 +281,12 @@ namespace Host
             WBox("WallLeft", level, new Vector3(-WGoalX - 1.5f, 6, 0), new Vector3(1, 14, 4));
             WBox("WallRight", level, new Vector3(WGoalX + 1.5f, 6, 0), new Vector3(1, 14, 4));
             WBox("Ceiling", level, new Vector3(0, 13.5f, 0), new Vector3(24, 1, 4));
+            // Props: the sun turns, and the clouds (a world-space image, tiled) drift.
+            Add<Rotator>(Obj("Sun", level)).rotation = new Vector3(0, 0, -20);
+            GameObject clouds = UI("Clouds", level, -12, 9, 24, 4, typeof(Canvas), typeof(RawImage), typeof(TileRawImage), typeof(UVScroller));
+            clouds.GetComponent<RawImage>().texture = new Texture2D(128, 64) { name = "Clouds" };
+            clouds.GetComponent<UVScroller>().offset = new Vector2(1, 0);
+            clouds.GetComponent<UVScroller>().speed = 0.05f;
 
             ldm.moveLimits = new MoveLimits[2];
             for (int p = 0; p < 2; p++)
@@ -512,10 +529,10 @@ namespace Host
             WParticles("SheepHitFX", s, false, false, 0.5f);
             WParticles("SheepWoolFX", s, false, false, 1f);
 
-            // The special shot's freeze effect, which runs on unscaled time.
-            GameObject release = Obj("SpecialReleaseFX", s, typeof(ParticleSystem), typeof(UnscaledTimeParticles));
+            // The special shot's freeze effect, which runs on unscaled time, drawn in front of the
+            // set; the scene leaves it on and DisableSelf hides it at load.
+            GameObject release = Obj("SpecialReleaseFX", s, typeof(ParticleSystem), typeof(UnscaledTimeParticles), typeof(SetSortingLayer), typeof(DisableSelf));
             release.GetComponent<ParticleSystem>().playOnAwake = false;
-            release.SetActive(false);
             foreach (AimPlayer pl in wPlayers) pl.specialReleaseFX = release;
 
             // Score floaters ("+N" over a collected sheep).
@@ -687,6 +704,15 @@ namespace Host
             wFingerDrag.buttons1P = solo;
             wButtons2P.SetActive(false);
             wButtons1P.SetActive(false);
+
+            // The aim arrow: the wedge of allowed angles and the arrow sweeping across it, placed
+            // over a point of the world (TargeterController.StartAngle); hidden until then.
+            TargeterController aim = UI("Targeter", hudRoot, 0, 0, 200, 200, typeof(TargeterController)).GetComponent<TargeterController>();
+            aim.baseRange = UI("TargeterRange", aim.gameObject, 0, 0, 200, 200, typeof(Image));
+            aim.arrow = UI("TargeterArrow", aim.gameObject, 0, 0, 20, 100, typeof(Image));
+            aim.canvas = canvas;
+            aim.angleRange = 30;
+            aim.arrowMoveTime = 1;
 
             wFader = UI("GameFader", hudRoot, 0, 0, 1280, 720, typeof(Image), typeof(AlphaAccessor));
             wFader.GetComponent<Image>().color = new Color(0, 0, 0, 0);

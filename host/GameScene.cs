@@ -19,6 +19,14 @@ namespace Host
         public override void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { animator.speed = 0; }
     }
 
+    /// <summary>Makes a button interactable as its state is entered, as a clip's curve on the
+    /// button would (the solo results panel's idle state, after the countdown locked it).</summary>
+    public class EnableOnEnter : StateMachineBehaviour
+    {
+        public Selectable target;
+        public override void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { target.interactable = true; }
+    }
+
     public partial class GameScene
     {
         public Player player;
@@ -169,6 +177,16 @@ namespace Host
             ge.image = Picture("Image", p);
             ge.name = Txt("Name", p, "", 0, 200);
             ge.description = Txt("Description", p, "", 0, 240);
+            // The texts fade with their page's distance from the view's, and the element's drag
+            // area takes touches only on the current page.
+            Touchable dragArea = UI("DragArea", p, 0, 0, 400, 300, typeof(Touchable)).GetComponent<Touchable>();
+            foreach (TextAccessor t in new[] { ge.name, ge.description })
+            {
+                ScrollRectSnapTracker tracker = Add<ScrollRectSnapTracker>(Get<AlphaAccessor>(t.gameObject).gameObject);
+                tracker.touch = dragArea;
+                tracker.touchRange = 0.5f;
+                tracker.fadeRange = 1f;
+            }
             PrefabInstantiator pi = Add<PrefabInstantiator>(UI("Cost", p, 300, 0, 100, 40));
             pi.prefab = costPrefab;
             ge.cost = pi;
@@ -179,7 +197,7 @@ namespace Host
         {
             GameObject p = UIPrefab("CostIndicator", 100, 40, typeof(Image), typeof(CostIndicator));
             Anim(p, Controller("CostIndicator", new string[0], State("CoinButtonAfford", 1f), State("CoinButtonNeedAd", 1f), State("CoinButtonCannotAfford", 1f)));
-            p.GetComponent<CostIndicator>().text = Txt("CostText", p);
+            p.GetComponent<CostIndicator>().text = Txt("CostText", p, "", 0, 0, 100, 40);
             return p;
         }
 
@@ -199,6 +217,11 @@ namespace Host
                 GameObject page = UI(name + llamas[i], llamaPages, 0, 0, 400, 300);
                 Txt(name + llamas[i] + "Name", page, "#LLAMA_" + llamas[i].ToUpper());
                 pss.llamas[i] = Obj(llamas[i] + "Model", page);
+                // The 3D model is not masked by the scroll view: it shows only on the page in view.
+                OffsetClipper clip = Add<OffsetClipper>(page);
+                clip.referencePoint = pss.llamaSelector.gameObject;
+                clip.targetObjects = new[] { pss.llamas[i] };
+                clip.xOffsetLimit = 200;
                 pss.cameoImages[i] = "Images/CAMEO_" + llamas[i].ToUpper();
                 pss.cameoNameImages[i] = "Images/CAMEO_NAME_" + llamas[i].ToUpper();
             }
@@ -242,6 +265,9 @@ namespace Host
             // Main menu
             GameObject menu = Screen(ScreenManager.eScreens.ES_MAIN_MENU);
             Txt("MenuTitle", menu, "#MAINMENU_TITLE", 500, 600);
+            // The title logo (a sprite per language) and the banner, kept to its texture's shape.
+            Add<TextureLocalisor>(UI("MenuLogo", menu, 440, 420, 400, 160, typeof(Image))).assetName = "Images/MAINMENU_LOGO";
+            UI("MenuBanner", menu, 540, 360, 200, 50, typeof(RawImage), typeof(ImageAccessor), typeof(PreserveAspect)).GetComponent<RawImage>().texture = new Texture2D(256, 64) { name = "MenuBanner" };
             Btn("Btn2P", menu, sm, "Action_MainMenu2PPlay", 400, 300);
             Btn("Btn1P", menu, sm, "Action_MainMenu1PPlay", 700, 300);
             Btn("BtnSettings", menu, sm, "Action_MainMenuSettings", 1100, 600);
@@ -311,6 +337,17 @@ namespace Host
             for (int i = 1; i <= 3; i++) Txt("HelpPage" + i, UI("HelpPageFrame" + i, helpPages, 0, 0, 600, 400), "#HELP_PAGE_" + i, 0, 0, 600, 400);
             agm.helpSelector.NextButton.GetComponent<Button>().onClick.AddPersistentListener(sm, "Action_NextTutorialPage");
             agm.helpSelector.PrevButton.GetComponent<Button>().onClick.AddPersistentListener(sm, "Action_PreviousTutorialPage");
+            // Dragging the help view: released, it settles on the nearest page (ScrollRectSnap,
+            // told of the drag through the first page's ItemSliderHelper).
+            ScrollRectSnap drag = Add<ScrollRectSnap>(agm.helpSelector.gameObject);
+            drag.gridReference = helpPages.GetComponent<GridLayoutGroup>();
+            drag.snapSpeed = 8;
+            drag.inertiaCutoffMagnitude = 50;
+            drag.initialiseOnStart = true;
+            drag.snapInV = false;
+            ItemSliderHelper slider = Add<ItemSliderHelper>(helpPages.transform.GetChild(0).gameObject);
+            OnEvent(agm.helpSelector.gameObject, UnityEngine.EventSystems.EventTriggerType.Drag, slider, "OnDrag");
+            OnEvent(agm.helpSelector.gameObject, UnityEngine.EventSystems.EventTriggerType.EndDrag, slider, "OnDragEnd");
 
             // The game screen and the pause menu
             Btn("BtnPause", Screen(ScreenManager.eScreens.ES_MAIN_GAME), sm, "Action_RequestPauseMenu", 1200, 660, 60, 60);
@@ -416,10 +453,14 @@ namespace Host
 
             // Survival lost: the continue counts down, then locks
             GameObject solo = Screen(ScreenManager.eScreens.ES_FINAL_RESULTS_SOLO);
-            frc.panelAnim = Anim(solo, Controller("ResultsSolo", new string[0], State("SoloIdle", 1f), State("SoloCountdownOver", 0.5f, "CountdownOver")));
+            AnimatorState soloIdle = State("SoloIdle", 1f);
+            EnableOnEnter enable = ScriptableObject.CreateInstance<EnableOnEnter>();
+            soloIdle.behaviours.Add(enable);
+            frc.panelAnim = Anim(solo, Controller("ResultsSolo", new string[0], soloIdle, State("SoloCountdownOver", 0.5f, "CountdownOver")));
             Txt("SoloTitle", solo, "#FINAL_SURVIVAL_LOST_TITLE", 540, 600);
             frc.roundReportText = Txt("SoloRoundReport", solo, "", 540, 500);
             frc.roundLostAdvertButton = Btn("BtnContinue", solo, sm, "Action_FinalResultsRestart", 540, 300);
+            enable.target = frc.roundLostAdvertButton;
             frc.roundLostAdvertButtonText = Txt("ContinueText", frc.roundLostAdvertButton.gameObject, "");
             frc.continueAllowedContinueButton = frc.roundLostAdvertButton.gameObject;
             frc.continueAllowedExitButton = Btn("BtnSoloExit", solo, sm, "Action_FinalResultsExit", 540, 200).gameObject;
@@ -455,6 +496,7 @@ namespace Host
             Txt("RoundWonLineTotal", won, "#SURVIVAL_WON_TOTAL", 400, 300);
             sm.survivalWonReportTotal = Add<NumberText>(Txt("RoundWonTotal", won, "", 800, 300).gameObject);
             sm.coinAwardFX = Add<ParticleSystem>(Obj("CoinAwardFX", won));
+            sm.coinAwardFX.playOnAwake = false;
         }
 
         void BuildShop(GameObject element)
@@ -539,6 +581,7 @@ namespace Host
             object music = GetField(SoundManager.sInst, "currMusicTrack");
             sb.AppendLine("sound: " + (agm.soundActive ? "on" : "off") + ", music: " + (music != null && ((AudioSource)music).isPlaying ? ((AudioSource)music).name : "none"));
             sb.AppendLine("game: " + agm.gameState + ", " + agm.gameMode + (Time.timeScale == 0 ? ", time frozen" : ""));
+            sb.Append(DescribeSurvival());
             if (agm.gameState != AimGameManager.eGameState.EGS_OFF && agm.gameState != AimGameManager.eGameState.EGS_UNINITIALISED) sb.Append(DescribeWorld());
             return sb.ToString();
         }

@@ -171,6 +171,29 @@ namespace Host
             return handled != null;
         }
 
+        /// <summary>Drags from a UI object's centre by (dx, dy) over some frames, as Unity's input
+        /// module does: begin, drag and end go to the nearest object up from it that takes drags.</summary>
+        public bool Drag(string name, float dx, float dy, int frames = 10)
+        {
+            GameObject go = Find(name);
+            GameObject target = go != null && go.activeInHierarchy ? ExecuteEvents.GetEventHandler<IDragHandler>(go) : null;
+            if (target == null) return false;
+            PointerEventData data = new PointerEventData(EventSystem.current);
+            data.position = data.pressPosition = Centre(go);
+            ExecuteEvents.Execute(target, data, ExecuteEvents.beginDragHandler);
+            for (int i = 1; i <= frames; i++)
+            {
+                Vector2 at = data.pressPosition + new Vector2(dx, dy) * i / frames;
+                data.delta = at - data.position;
+                data.position = at;
+                ExecuteEvents.Execute(target, data, ExecuteEvents.dragHandler);
+                Frames(1);
+            }
+            ExecuteEvents.Execute(target, data, ExecuteEvents.endDragHandler);
+            Frames(1);
+            return true;
+        }
+
         static Vector2 Centre(GameObject go)
         {
             RectTransform rt = go.transform as RectTransform;

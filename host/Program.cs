@@ -13,6 +13,7 @@ namespace Host
   frames N | wait SECONDS          run N frames (1/60 s each) or that many seconds
   click NAME                       click the UI object of that name (button, toggle, trigger);
                                    NAME#2 is the third of that name, Parent/NAME one under that parent
+  drag NAME DX DY [FRAMES]         drag from the UI object's centre by DX DY (over 10 frames)
   key NAME | press NAME | release NAME   tap, hold or release a key (q, space, [, escape, joystick 1 button 0)
   axis NAME VALUE                  set an input axis (A1_Horizontal, A2_Horizontal)
   mouse down|move|up X Y           the mouse at a screen point
@@ -85,6 +86,9 @@ namespace Host
                 case "wait": p.Seconds(F(w[1])); break;
                 case "click":
                     if (!p.Click(rest)) Console.WriteLine("? nothing clickable named " + rest);
+                    break;
+                case "drag":
+                    if (!p.Drag(w[1], F(w[2]), F(w[3]), w.Length > 4 ? int.Parse(w[4]) : 10)) Console.WriteLine("? nothing draggable at " + w[1]);
                     break;
                 case "key": p.Key(rest); break;
                 case "press": p.Press(rest); p.Frames(1); break;

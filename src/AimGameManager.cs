@@ -1179,8 +1179,8 @@ public class AimGameManager : MonoBehaviour
                     Settings.sInst.jumpStrength = GUI.HorizontalSlider(new Rect(0, 120, 195, 35), Settings.sInst.jumpStrength, 0.01f, 20);
                     GUI.Button(new Rect(195, 120, 195, 35), "JUMP SPEED:" + Settings.sInst.jumpStrength + "\n");
 
-                    Settings.sInst.specialBuildScale = GUI.HorizontalSlider(new Rect(0, 200, 195, 35), specialBuildScale, 0.01f, 1);
-                    GUI.Button(new Rect(195, 200, 195, 35), "SP Build rate:" + specialBuildScale + "\n");
+                    Settings.sInst.specialBuildScale = GUI.HorizontalSlider(new Rect(0, 200, 195, 35), Settings.sInst.specialBuildScale, 0.01f, 1);
+                    GUI.Button(new Rect(195, 200, 195, 35), "SP Build rate:" + Settings.sInst.specialBuildScale + "\n");
                 }
                 break;
 

@@ -551,6 +551,7 @@ public class ScreenManager : MonoBehaviour
 		if (transitioning) { return; }
 
 		AimGameManager.sInst.SetGame(AimGameManager.eGameMode.EGM_MULTIPLAYER);
+		PlayerSelectManager.sInst.Reset();
 
 		SetTransitionOnCallback(Action_ShowPlayerSelectMPCallback);
 		ShowScreen(eScreens.ES_PLAYER_SELECT, true);
@@ -1092,11 +1093,11 @@ public class ScreenManager : MonoBehaviour
         arenaText.text = Localization.GetText(arenaData.itemDescription);
 
         // round is zero-based, so round 0 is displayed as 1. SurvivalSetup.rounds is indexed with
-        // the same zero-based value.
+        // the same zero-based value, past the end the last round's, as SetCurrentRound does.
         roundNoText.text = (round + 1).ToString();
 
         roundInfoText.text = string.Format(Localization.GetText("#SURVIVAL_GOAL"), sheepGoal);
-        roundRewardText.text = string.Format(Localization.GetText("#SURVIVAL_REWARD"), SurvivalSetup.sInst.rounds[round].roundCompleteCoinAward);
+        roundRewardText.text = string.Format(Localization.GetText("#SURVIVAL_REWARD"), SurvivalSetup.sInst.rounds[Mathf.Min(round, SurvivalSetup.sInst.rounds.Length - 1)].roundCompleteCoinAward);
     }
 
     public void UpdateRoundWonScreen(int round, int finishBonus, int timeBonus, int skillBonus)

@@ -1,7 +1,10 @@
 // Stand-in for Unity's Animator and its controllers. A controller built by the host lists states:
 // a name, a length, the trigger that enters it, the state it goes to when it ends, its
 // StateMachineBehaviours and its animation events (a method and argument sent to the object at a
-// time). Parameters are stored by name; speed scales the clock (0 holds it).
+// time). Parameters are stored by name; speed scales the clock (0 holds it). A state may instead
+// have a condition (`when`, e.g. on a float or bool parameter, as the editor's transitions test
+// them): it is entered from any state whose own condition does not hold, while it holds; it loops
+// or holds at its end, and is left to `next` when the condition stops holding.
 using System;
 using System.Collections.Generic;
 
@@ -44,6 +47,8 @@ namespace UnityEngine
         /// <summary>The state entered when this one ends; null holds the last frame.</summary>
         public string next;
         public bool loop;
+        /// <summary>The condition that enters (and keeps) this state; null for none.</summary>
+        public Func<Animator, bool> when;
         public List<StateMachineBehaviour> behaviours = new List<StateMachineBehaviour>();
         public List<AnimationEvent> events = new List<AnimationEvent>();
 
@@ -219,13 +224,18 @@ namespace UnityEngine
                 }
             }
             if (current == null || this == null) return;
+            bool holds = current.when != null && current.when(this);
+            AnimatorState entered = holds ? null : c.states.Find(x => x.when != null && x != current && x.when(this));
+            if (entered == null && current.when != null && !holds) entered = c.Find(current.next ?? "");
+            if (entered != null) Enter(entered, 0f);
+            if (current == null || this == null) return;
             float step = dt * speed;
             if (step <= 0) return;
             float from = stateTime;
             stateTime += step;
             FireEvents(from, Mathf.Min(stateTime, current.length));
             if (this == null || current == null || stateTime < current.length) return;
-            if (current.next != null)
+            if (current.next != null && current.when == null)
             {
                 AnimatorState n = c.Find(current.next);
                 if (n != null) Enter(n, 0f);
