@@ -17,16 +17,8 @@ namespace Host
             GameObject root = Kit.Obj("LlamaTestScene", (Transform)null);
             root.SetActive(false);
 
-            GameObject floor = Kit.Obj("Floor", root, typeof(BoxCollider));
-            floor.tag = "Floor";
-            floor.transform.localPosition = new Vector3(0, -0.5f, 0);
-            floor.GetComponent<BoxCollider>().size = new Vector3(20, 1, 2);
-
-            GameObject walls = Kit.Obj("Walls", root);
-            Kit.Obj("WallLeft", walls, typeof(BoxCollider)).transform.localPosition = new Vector3(-10, 5, 0);
-            Kit.Obj("WallRight", walls, typeof(BoxCollider)).transform.localPosition = new Vector3(10, 5, 0);
-            GameObject net = Kit.Obj("Net", root);
-            Kit.Obj("NetPost", net, typeof(BoxCollider)).transform.localPosition = new Vector3(0, 1, 0);
+            GameObject floor, walls, net;
+            Kit.TestPitch(root, out floor, out walls, out net);
 
             GameObject area = Kit.Obj("PlayArea", root, typeof(BoxCollider));
             area.GetComponent<BoxCollider>().isTrigger = true;

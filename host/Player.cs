@@ -86,6 +86,7 @@ namespace Host
         void Load(int scene)
         {
             describeScene = null;
+            GUI.drawn.Clear();
             Engine.loadedLevel = scene;
             Engine.BeginLoad();
             GameObject root;
