@@ -456,16 +456,8 @@ namespace Host
 
         FingerDrag WorldFingerDrag()
         {
-            FingerDrag fd = root.GetComponentInChildren<FingerDrag>(true);
-            if (fd == null)
-            {
-                // Added without Kit's serialized defaults: Kit.SerializedDefaults (SceneKit.cs) tries
-                // to construct FingerDrag's float[,] histories (Unity leaves multi-dimensional arrays
-                // unserialized, so they stay null until Start).
-                fd = Obj("FingerDrag", wRoot).AddComponent<FingerDrag>();
-                fd.limiter = new FingerDrag.VelLimiter[0];
-            }
-            fd.canvas = canvas != null ? canvas.GetComponent<Canvas>() : null;
+            FingerDrag fd = Obj("FingerDrag", wRoot, typeof(FingerDrag)).GetComponent<FingerDrag>();
+            fd.canvas = canvas.GetComponent<Canvas>();
             fd.cam = null;
             fd.maxFingers = 16;
             return fd;
@@ -473,8 +465,7 @@ namespace Host
 
         FXManager WorldFX()
         {
-            FXManager fx = root.GetComponentInChildren<FXManager>(true);
-            if (fx == null) fx = Obj("FXManager", wRoot, typeof(FXManager)).GetComponent<FXManager>();
+            FXManager fx = Obj("FXManager", wRoot, typeof(FXManager)).GetComponent<FXManager>();
             string[] names = { "FX_MediumImpact", "FX_Jump", "FX_Goal" };
             fx.fxPrefabs = new GameObject[names.Length];
             for (int i = 0; i < names.Length; i++)
@@ -631,14 +622,7 @@ namespace Host
 
         GameObject WorldMainScreen()
         {
-            GameObject s = screens != null && (int)ScreenManager.eScreens.ES_MAIN_GAME < screens.Length ? screens[(int)ScreenManager.eScreens.ES_MAIN_GAME] : null;
-            if (s == null)
-            {
-                // TODO(lead): the main game screen comes from BuildUI; a stand-in until it does.
-                s = UI("ES_MAIN_GAME", canvas != null ? canvas : root, 0, 0, 1280, 720);
-                s.SetActive(false);
-            }
-            return s;
+            return screens[(int)ScreenManager.eScreens.ES_MAIN_GAME];
         }
 
         void WorldHUD()
@@ -821,13 +805,7 @@ namespace Host
 
         void WorldWire()
         {
-            AimGameManager g = agm != null ? agm : root.GetComponentInChildren<AimGameManager>(true);
-            if (g == null)
-            {
-                // TODO(lead): AimGameManager comes from BuildManagers.
-                Debug.LogWarning("GameScene.World: no AimGameManager yet; world fields not set");
-                return;
-            }
+            AimGameManager g = agm;
 
             g.set = wSet;
             g.players = wPlayers;

@@ -26,8 +26,6 @@ namespace UnityEngine.EventSystems
 			return typed;
 		}
 
-		private static readonly EventFunction<IPointerEnterHandler> s_PointerEnter = (h, d) => h.OnPointerEnter(ValidateEventData<PointerEventData>(d));
-		private static readonly EventFunction<IPointerExitHandler> s_PointerExit = (h, d) => h.OnPointerExit(ValidateEventData<PointerEventData>(d));
 		private static readonly EventFunction<IPointerDownHandler> s_PointerDown = (h, d) => h.OnPointerDown(ValidateEventData<PointerEventData>(d));
 		private static readonly EventFunction<IPointerUpHandler> s_PointerUp = (h, d) => h.OnPointerUp(ValidateEventData<PointerEventData>(d));
 		private static readonly EventFunction<IPointerClickHandler> s_PointerClick = (h, d) => h.OnPointerClick(ValidateEventData<PointerEventData>(d));
@@ -35,8 +33,6 @@ namespace UnityEngine.EventSystems
 		private static readonly EventFunction<IDragHandler> s_Drag = (h, d) => h.OnDrag(ValidateEventData<PointerEventData>(d));
 		private static readonly EventFunction<IEndDragHandler> s_EndDrag = (h, d) => h.OnEndDrag(ValidateEventData<PointerEventData>(d));
 
-		public static EventFunction<IPointerEnterHandler> pointerEnterHandler { get { return s_PointerEnter; } }
-		public static EventFunction<IPointerExitHandler> pointerExitHandler { get { return s_PointerExit; } }
 		public static EventFunction<IPointerDownHandler> pointerDownHandler { get { return s_PointerDown; } }
 		public static EventFunction<IPointerUpHandler> pointerUpHandler { get { return s_PointerUp; } }
 		public static EventFunction<IPointerClickHandler> pointerClickHandler { get { return s_PointerClick; } }

@@ -50,13 +50,6 @@ namespace UnityEngine.Events
 			return m_Calls == null ? Array.Empty<Delegate>() : m_Calls.ToArray();
 		}
 
-		/// <summary>Removes the runtime listeners; persistent calls stay, as in Unity.</summary>
-		public void RemoveAllListeners()
-		{
-			if (m_Calls != null)
-				m_Calls.Clear();
-		}
-
 		/// <summary>Wires target.methodName (a public method) as a persistent call.</summary>
 		public void AddPersistentListener(Object target, string methodName)
 		{
@@ -70,21 +63,6 @@ namespace UnityEngine.Events
 			if (m_PersistentCalls == null)
 				m_PersistentCalls = new List<PersistentCall>();
 			m_PersistentCalls.Add(new PersistentCall { target = target, methodName = methodName, argument = argument });
-		}
-
-		public int GetPersistentEventCount()
-		{
-			return m_PersistentCalls == null ? 0 : m_PersistentCalls.Count;
-		}
-
-		public Object GetPersistentTarget(int index)
-		{
-			return m_PersistentCalls[index].target;
-		}
-
-		public string GetPersistentMethodName(int index)
-		{
-			return m_PersistentCalls[index].methodName;
 		}
 
 		// Runs the persistent calls; argType is the event's argument type, or null for none.

@@ -78,15 +78,12 @@ namespace UnityEngine
         public float length;
         public float normalizedTime;
         public bool IsName(string n) { return stateName == n || (stateName != null && n.EndsWith("." + stateName)); }
-        public int fullPathHash { get { return Animator.StringToHash(stateName ?? ""); } }
-        public int shortNameHash { get { return fullPathHash; } }
     }
 
     public abstract class StateMachineBehaviour : ScriptableObject
     {
         public virtual void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
         public virtual void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
-        public virtual void OnStateUpdate(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
     }
 
     public class ScriptableObject : Object
@@ -99,14 +96,11 @@ namespace UnityEngine
         public RuntimeAnimatorController runtimeAnimatorController;
         public float speed = 1f;
         public AnimatorUpdateMode updateMode = AnimatorUpdateMode.Normal;
-        public bool applyRootMotion;
 
         [NonSerialized] readonly Dictionary<string, object> values = new Dictionary<string, object>();
         [NonSerialized] readonly HashSet<string> triggers = new HashSet<string>();
         [NonSerialized] AnimatorState current;
         [NonSerialized] float stateTime;
-
-        public static int StringToHash(string name) { return name.GetHashCode(); }
 
         public AnimatorControllerParameter[] parameters
         {
@@ -119,14 +113,10 @@ namespace UnityEngine
         }
 
         public void SetTrigger(string name) { triggers.Add(name); }
-        public void ResetTrigger(string name) { triggers.Remove(name); }
         public void SetBool(string name, bool value) { values[name] = value; }
         public void SetFloat(string name, float value) { values[name] = value; }
-        public void SetInteger(string name, int value) { values[name] = value; }
         public bool GetBool(string name) { object v; return values.TryGetValue(name, out v) && v is bool && (bool)v; }
         public float GetFloat(string name) { object v; return values.TryGetValue(name, out v) && v is float ? (float)v : 0f; }
-        public int GetInteger(string name) { object v; return values.TryGetValue(name, out v) && v is int ? (int)v : 0; }
-        public bool IsTriggerSet(string name) { return triggers.Contains(name); }
 
         public void Play(string stateName) { Play(stateName, -1, 0f); }
         public void Play(string stateName, int layer) { Play(stateName, layer, 0f); }

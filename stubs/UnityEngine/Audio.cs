@@ -44,10 +44,7 @@ namespace UnityEngine
 		public float volume = 1f;
 		public float pitch = 1f;
 		public bool loop = false;
-		public bool mute = false;
 		public bool playOnAwake = true;
-		public float spatialBlend = 0f;
-		public int priority = 128;
 
 		[System.NonSerialized] bool m_Playing;
 		[System.NonSerialized] bool m_Paused;
@@ -105,12 +102,6 @@ namespace UnityEngine
 			Sync();
 			if (m_Playing)
 				m_Paused = true;
-		}
-
-		public void UnPause()
-		{
-			Sync();
-			m_Paused = false;
 		}
 
 		void OnEnable()

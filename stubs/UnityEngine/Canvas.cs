@@ -69,6 +69,5 @@ namespace UnityEngine
 		public Vector3 position;
 		public Vector3 normal;
 		public Color color;
-		public Vector2 uv0;
 	}
 }

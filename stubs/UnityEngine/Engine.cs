@@ -32,7 +32,6 @@ namespace UnityEngine
             public MonoBehaviour target;
             public string method;
             public float due;
-            public float repeat;
         }
 
         // ---------------------------------------------------------------- registry
@@ -67,12 +66,6 @@ namespace UnityEngine
         {
             go.asset = true;
             return go;
-        }
-
-        internal static void KeepOnLoad(Object obj)
-        {
-            GameObject go = obj as GameObject ?? (obj as Component)?.gameObject;
-            if (go != null) go.transform.root.gameObject.keepOnLoad = true;
         }
 
         // ---------------------------------------------------------------- lifecycle
@@ -311,9 +304,9 @@ namespace UnityEngine
 
         // ---------------------------------------------------------------- Invoke
 
-        internal static void AddInvoke(MonoBehaviour target, string method, float time, float repeat)
+        internal static void AddInvoke(MonoBehaviour target, string method, float time)
         {
-            invokes.Add(new Invocation { target = target, method = method, due = Time.time + time, repeat = repeat });
+            invokes.Add(new Invocation { target = target, method = method, due = Time.time + time });
         }
 
         internal static void CancelInvoke(MonoBehaviour target, string method)
@@ -336,8 +329,7 @@ namespace UnityEngine
                     continue;
                 }
                 if (i.due > Time.time) continue;
-                if (i.repeat > 0) i.due += i.repeat;
-                else invokes.Remove(i);
+                invokes.Remove(i);
                 Call(i.target, i.method);
             }
         }
@@ -399,7 +391,7 @@ namespace UnityEngine
         {
             foreach (GameObject go in LiveObjects())
             {
-                if (go.transform.parent == null && !go.keepOnLoad && !go.destroyed) DestroyNow(go);
+                if (go.transform.parent == null && !go.destroyed) DestroyNow(go);
             }
             loadedLevel = level;
             Time.timeSinceLevelLoad = 0;
@@ -624,7 +616,6 @@ namespace UnityEngine
         public static void LogWarning(object message, Object context) { Write(LogType.Warning, message); }
         public static void LogError(object message) { Write(LogType.Error, message); }
         public static void LogError(object message, Object context) { Write(LogType.Error, message); }
-        public static void LogException(Exception e) { Write(LogType.Exception, e); }
         public static void DrawLine(Vector3 start, Vector3 end) { }
         public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
         public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }

@@ -114,17 +114,14 @@ namespace UnityEngine
         public static bool GetMouseButtonDown(int button) { return GetKeyDown("mouse " + button); }
         public static bool GetMouseButtonUp(int button) { return GetKeyUp("mouse " + button); }
         public static bool anyKey { get { return held.Count > 0; } }
-        public static bool anyKeyDown { get { return down.Count > 0; } }
 
         public static float GetAxis(string name)
         {
             float v;
             return axes.TryGetValue(name, out v) ? v : 0f;
         }
-        public static float GetAxisRaw(string name) { return GetAxis(name); }
 
         public static int touchCount { get { return touchList.Count; } }
         public static Touch[] touches { get { return touchList.ToArray(); } }
-        public static Touch GetTouch(int index) { return touchList[index]; }
     }
 }

@@ -56,7 +56,6 @@ namespace UnityEngine
 		/// <summary>Rounds to the nearest int; halves go to the even number (Math.Round's default).</summary>
 		public static int RoundToInt(float f) { return (int)Math.Round(f); }
 		public static int CeilToInt(float f) { return (int)Math.Ceiling(f); }
-		public static int FloorToInt(float f) { return (int)Math.Floor(f); }
 
 		/// <summary>True when a and b differ by less than a tiny amount relative to their size.</summary>
 		public static bool Approximately(float a, float b)
@@ -499,15 +498,6 @@ namespace UnityEngine
 			m.m20 = cx.z; m.m21 = cy.z; m.m22 = cz.z; m.m23 = pos.z;
 			m.m33 = 1f;
 			return m;
-		}
-
-		/// <summary>Transforms a point by the affine part (no projective divide).</summary>
-		public Vector3 MultiplyPoint3x4(Vector3 p)
-		{
-			return new Vector3(
-				m00 * p.x + m01 * p.y + m02 * p.z + m03,
-				m10 * p.x + m11 * p.y + m12 * p.z + m13,
-				m20 * p.x + m21 * p.y + m22 * p.z + m23);
 		}
 
 		public static Matrix4x4 operator *(Matrix4x4 a, Matrix4x4 b)

@@ -18,11 +18,6 @@ namespace UnityEngine
 		public bool enableEmission = true;
 		public float emissionRate = 10f;
 		public float startLifetime = 5f;
-		public float startSpeed = 5f;
-		public float startSize = 1f;
-		public float startDelay = 0f;
-		public Color startColor = Color.white;
-		public float gravityModifier = 0f;
 		public float playbackSpeed = 1f;
 		public int maxParticles = 1000;
 
@@ -48,8 +43,6 @@ namespace UnityEngine
 		}
 
 		public bool isPlaying { get { Sync(); return m_Playing && !m_Paused; } }
-		public bool isPaused { get { Sync(); return m_Paused; } }
-		public bool isStopped { get { Sync(); return !m_Playing && !m_Paused; } }
 
 		/// <summary>Seconds into the current cycle (0..duration).</summary>
 		public float time

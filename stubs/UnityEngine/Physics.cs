@@ -50,11 +50,6 @@ namespace UnityEngine
 			return -1;
 		}
 
-		public static string LayerToName(int layer)
-		{
-			return layer >= 0 && layer < layerNames.Length ? (layerNames[layer] ?? "") : "";
-		}
-
 		public static int GetMask(params string[] names)
 		{
 			int mask = 0;
@@ -98,7 +93,6 @@ namespace UnityEngine
 		// Settings (copied by Instantiate, as Unity's serialized ones are).
 		public float mass = 1f;
 		public float drag = 0f;
-		public float angularDrag = 0.05f;
 		public bool useGravity = true;
 		public bool isKinematic = false;
 		public RigidbodyConstraints constraints = RigidbodyConstraints.None;
@@ -106,18 +100,17 @@ namespace UnityEngine
 		// State (not copied: a new instance starts at rest).
 		[System.NonSerialized] Vector3 _velocity;
 		[System.NonSerialized] Vector3 _angularVelocity;
-		[System.NonSerialized] bool _sleeping;
 
 		public Vector3 velocity
 		{
 			get { return _velocity; }
-			set { _velocity = value; _sleeping = false; }
+			set { _velocity = value; }
 		}
 
 		public Vector3 angularVelocity
 		{
 			get { return _angularVelocity; }
-			set { _angularVelocity = value; _sleeping = false; }
+			set { _angularVelocity = value; }
 		}
 
 		/// <summary>The transform's world position; setting it moves the transform.</summary>
@@ -176,31 +169,6 @@ namespace UnityEngine
 			AddForce(force, mode);
 		}
 
-		/// <summary>Changes the kept spin as AddForce changes the velocity (unit inertia per mass).</summary>
-		public void AddTorque(Vector3 torque, ForceMode mode = ForceMode.Force)
-		{
-			if (isKinematic)
-				return;
-			angularVelocity = angularVelocity + VelocityChangeFor(torque, mode);
-		}
-
-		public void Sleep()
-		{
-			_velocity = Vector3.zero;
-			_angularVelocity = Vector3.zero;
-			_sleeping = true;
-		}
-
-		public void WakeUp()
-		{
-			_sleeping = false;
-		}
-
-		public bool IsSleeping()
-		{
-			return _sleeping;
-		}
-
 		Vector3 VelocityChangeFor(Vector3 force, ForceMode mode)
 		{
 			float m = mass > 0f ? mass : 1f;
@@ -226,9 +194,6 @@ namespace UnityEngine
 	public class PhysicMaterial : Object
 	{
 		public float bounciness = 0f;
-		public float dynamicFriction = 0.6f;
-		public float staticFriction = 0.6f;
-		public PhysicMaterialCombine frictionCombine = PhysicMaterialCombine.Average;
 		public PhysicMaterialCombine bounceCombine = PhysicMaterialCombine.Average;
 
 		public PhysicMaterial()
@@ -299,11 +264,6 @@ namespace UnityEngine
 		public float height = 2f;
 		/// <summary>0 = X, 1 = Y, 2 = Z.</summary>
 		public int direction = 1;
-	}
-
-	public class MeshCollider : Collider
-	{
-		public bool convex = false;
 	}
 
 	public struct ContactPoint

@@ -34,8 +34,6 @@ namespace UnityEngine
 		[System.NonSerialized] Dictionary<string, Color> colors = new Dictionary<string, Color>();
 		[System.NonSerialized] Dictionary<string, float> floats = new Dictionary<string, float>();
 		[System.NonSerialized] Dictionary<string, Texture> textures = new Dictionary<string, Texture>();
-		[System.NonSerialized] Dictionary<string, Vector2> offsets = new Dictionary<string, Vector2>();
-		[System.NonSerialized] Dictionary<string, Vector2> scales = new Dictionary<string, Vector2>();
 
 		public Material()
 		{
@@ -61,8 +59,6 @@ namespace UnityEngine
 			colors = new Dictionary<string, Color>(source.colors);
 			floats = new Dictionary<string, float>(source.floats);
 			textures = new Dictionary<string, Texture>(source.textures);
-			offsets = new Dictionary<string, Vector2>(source.offsets);
-			scales = new Dictionary<string, Vector2>(source.scales);
 		}
 
 		public Color color
@@ -75,23 +71,6 @@ namespace UnityEngine
 		{
 			get { return GetTexture("_MainTex"); }
 			set { SetTexture("_MainTex", value); }
-		}
-
-		public Vector2 mainTextureOffset
-		{
-			get { return GetTextureOffset("_MainTex"); }
-			set { SetTextureOffset("_MainTex", value); }
-		}
-
-		public Vector2 mainTextureScale
-		{
-			get { return GetTextureScale("_MainTex"); }
-			set { SetTextureScale("_MainTex", value); }
-		}
-
-		public bool HasProperty(string propertyName)
-		{
-			return colors.ContainsKey(propertyName) || floats.ContainsKey(propertyName) || textures.ContainsKey(propertyName);
 		}
 
 		public void SetColor(string propertyName, Color color) { colors[propertyName] = color; }
@@ -121,35 +100,6 @@ namespace UnityEngine
 			Texture t;
 			return textures.TryGetValue(propertyName, out t) ? t : null;
 		}
-
-		public void SetTextureOffset(string propertyName, Vector2 offset) { offsets[propertyName] = offset; }
-
-		public Vector2 GetTextureOffset(string propertyName)
-		{
-			Vector2 v;
-			return offsets.TryGetValue(propertyName, out v) ? v : Vector2.zero;
-		}
-
-		public void SetTextureScale(string propertyName, Vector2 scale) { scales[propertyName] = scale; }
-
-		public Vector2 GetTextureScale(string propertyName)
-		{
-			Vector2 v;
-			return scales.TryGetValue(propertyName, out v) ? v : Vector2.one;
-		}
-	}
-
-	public enum TextureWrapMode
-	{
-		Repeat = 0,
-		Clamp = 1
-	}
-
-	public enum FilterMode
-	{
-		Point = 0,
-		Bilinear = 1,
-		Trilinear = 2
 	}
 
 	/// <summary>A blank image of a size.</summary>
@@ -157,8 +107,6 @@ namespace UnityEngine
 	{
 		[SerializeField] protected int m_Width;
 		[SerializeField] protected int m_Height;
-		public TextureWrapMode wrapMode = TextureWrapMode.Repeat;
-		public FilterMode filterMode = FilterMode.Bilinear;
 
 		public virtual int width { get { return m_Width; } set { m_Width = value; } }
 		public virtual int height { get { return m_Height; } set { m_Height = value; } }
@@ -211,7 +159,6 @@ namespace UnityEngine
 
 		public Texture2D texture { get { return m_Texture; } }
 		public Rect rect { get { return m_Rect; } }
-		public Rect textureRect { get { return m_Rect; } }
 		/// <summary>In pixels from the rect's corner, as Unity reports it.</summary>
 		public Vector2 pivot { get { return new Vector2(m_Pivot.x * m_Rect.width, m_Pivot.y * m_Rect.height); } }
 		public float pixelsPerUnit { get { return m_PixelsPerUnit; } }
@@ -226,12 +173,9 @@ namespace UnityEngine
 	{
 		public bool enabled = true;
 		public string sortingLayerName = "Default";
-		public int sortingOrder = 0;
 		[SerializeField] protected Material[] m_Materials = new Material[0];
 		// The materials this renderer made for itself through material/materials.
 		[System.NonSerialized] List<Material> ownCopies = new List<Material>();
-
-		public bool isVisible { get { return enabled && gameObject.activeInHierarchy; } }
 
 		public Material sharedMaterial
 		{
@@ -305,38 +249,14 @@ namespace UnityEngine
 	{
 		public Sprite sprite;
 		public Color color = Color.white;
-		public bool flipX = false;
-		public bool flipY = false;
 	}
 
 	/// <summary>A line through a list of points; the points are kept.</summary>
 	public class LineRenderer : Renderer
 	{
-		public bool useWorldSpace = true;
 		[SerializeField] Vector3[] m_Positions = new Vector3[] { Vector3.zero, new Vector3(0f, 0f, 1f) };
 		[SerializeField] float m_StartWidth = 1f;
 		[SerializeField] float m_EndWidth = 1f;
-		[SerializeField] Color m_StartColor = Color.white;
-		[SerializeField] Color m_EndColor = Color.white;
-
-		public int positionCount
-		{
-			get { return m_Positions.Length; }
-			set
-			{
-				Vector3[] list = new Vector3[Mathf.Max(0, value)];
-				for (int i = 0; i < list.Length && i < m_Positions.Length; i++)
-					list[i] = m_Positions[i];
-				m_Positions = list;
-			}
-		}
-
-		public int numPositions { get { return positionCount; } set { positionCount = value; } }
-
-		public void SetVertexCount(int count)
-		{
-			positionCount = count;
-		}
 
 		public void SetPosition(int index, Vector3 position)
 		{
@@ -350,40 +270,11 @@ namespace UnityEngine
 			m_Positions = list;
 		}
 
-		public Vector3 GetPosition(int index)
-		{
-			return m_Positions[index];
-		}
-
-		public void SetPositions(Vector3[] positions)
-		{
-			m_Positions = (Vector3[])positions.Clone();
-		}
-
-		public float startWidth { get { return m_StartWidth; } set { m_StartWidth = value; } }
-		public float endWidth { get { return m_EndWidth; } set { m_EndWidth = value; } }
-		public Color startColor { get { return m_StartColor; } set { m_StartColor = value; } }
-		public Color endColor { get { return m_EndColor; } set { m_EndColor = value; } }
-
 		public void SetWidth(float start, float end)
 		{
 			m_StartWidth = start;
 			m_EndWidth = end;
 		}
-
-		public void SetColors(Color start, Color end)
-		{
-			m_StartColor = start;
-			m_EndColor = end;
-		}
-	}
-
-	public enum CameraClearFlags
-	{
-		Skybox = 1,
-		SolidColor = 2,
-		Depth = 3,
-		Nothing = 4
 	}
 
 	/// <summary>
@@ -398,12 +289,6 @@ namespace UnityEngine
 		public bool orthographic = false;
 		public float orthographicSize = 5f;
 		public float fieldOfView = 60f;
-		public float nearClipPlane = 0.3f;
-		public float farClipPlane = 1000f;
-		public float depth = 0f;
-		public Color backgroundColor = new Color(0.19f, 0.3f, 0.47f, 0f);
-		public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
-		public int cullingMask = -1;
 
 		[System.NonSerialized] float m_Aspect = -1f;
 
@@ -436,13 +321,6 @@ namespace UnityEngine
 			}
 		}
 
-		public static Camera[] allCameras { get { return Live().ToArray(); } }
-		public static int allCamerasCount { get { return Live().Count; } }
-
-		public int pixelWidth { get { return Screen.width; } }
-		public int pixelHeight { get { return Screen.height; } }
-		public Rect pixelRect { get { return new Rect(0f, 0f, Screen.width, Screen.height); } }
-
 		/// <summary>Screen width over height, unless set.</summary>
 		public float aspect
 		{
@@ -453,11 +331,6 @@ namespace UnityEngine
 				return Screen.height > 0 ? (float)Screen.width / (float)Screen.height : 1f;
 			}
 			set { m_Aspect = value; }
-		}
-
-		public void ResetAspect()
-		{
-			m_Aspect = -1f;
 		}
 
 		// Half the view's height and width, in world units, at a distance in front of the camera.
@@ -476,29 +349,6 @@ namespace UnityEngine
 			float nx = halfW != 0f ? local.x / halfW : 0f;
 			float ny = halfH != 0f ? local.y / halfH : 0f;
 			return new Vector3((nx + 1f) * 0.5f * w, (ny + 1f) * 0.5f * h, local.z);
-		}
-
-		public Vector3 ScreenToWorldPoint(Vector3 position)
-		{
-			float halfW, halfH;
-			HalfExtents(position.z, out halfW, out halfH);
-			float w = Screen.width, h = Screen.height;
-			float nx = w > 0f ? position.x / w * 2f - 1f : 0f;
-			float ny = h > 0f ? position.y / h * 2f - 1f : 0f;
-			Vector3 local = new Vector3(nx * halfW, ny * halfH, position.z);
-			return transform.position + transform.rotation * local;
-		}
-
-		/// <summary>Screen pixels to 0..1 across the screen, z kept.</summary>
-		public Vector3 WorldToViewportPoint(Vector3 position)
-		{
-			Vector3 s = WorldToScreenPoint(position);
-			return new Vector3(Screen.width > 0 ? s.x / Screen.width : 0f, Screen.height > 0 ? s.y / Screen.height : 0f, s.z);
-		}
-
-		public Vector3 ViewportToWorldPoint(Vector3 position)
-		{
-			return ScreenToWorldPoint(new Vector3(position.x * Screen.width, position.y * Screen.height, position.z));
 		}
 	}
 }

@@ -138,8 +138,6 @@ namespace UnityEngine
             return int.TryParse(GetString(key, null), out v) ? v : defaultValue;
         }
         public static void SetInt(string key, int value) { SetString(key, value.ToString()); }
-        public static bool HasKey(string key) { return Values().ContainsKey(key); }
-        public static void DeleteKey(string key) { Values().Remove(key); }
 
         public static void Save()
         {

@@ -151,12 +151,6 @@ namespace UnityEngine
 				new Keyframe(timeStart, valueStart, 0f, slope),
 				new Keyframe(timeEnd, valueEnd, slope, 0f));
 		}
-
-		/// <summary>An S-curve from (timeStart, valueStart) to (timeEnd, valueEnd), flat at both ends.</summary>
-		public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd)
-		{
-			return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, 0f), new Keyframe(timeEnd, valueEnd, 0f, 0f));
-		}
 	}
 
 	[Serializable]
