@@ -1,6 +1,6 @@
 // Stand-in for Heyzap's rewarded video: an ad is available once fetched, until shown, and the
-// next is fetched after each show. Show
-// reports to the display listener at once: "show", the result, then "hide".
+// next is fetched after each show. Show reports to the display listener at once: "show", the
+// result, then "hide".
 
 namespace Heyzap
 {
