@@ -72,10 +72,6 @@ namespace Host
             foreach (ItemData ball in Catalog.Balls()) wBalls[ball.prefabName] = WorldBall(ball.prefabName);
             foreach (string level in Catalog.Levels()) wLevels[level] = WorldLevel(level);
             for (int i = 0; i < 2; i++) wLlamaRigs[i] = WorldLlama(i);
-            foreach (string tex in AimGameManager.llamaTextureNames)
-            {
-                if (Resources.Load<Texture2D>(tex) == null) Resources.Register(tex, Tex(tex));
-            }
             foreach (ItemData item in Catalog.Items())
             {
                 if (item.cost > 0 && item.prefabName != "") WorldCostume(item.prefabName);
