@@ -2,7 +2,7 @@
 // is heard. A source plays from Play until Stop, or, for a clip with a length that does not loop,
 // until that length has passed (in real time, scaled by pitch, after any delay). Audio in Unity
 // ignores Time.timeScale, so the clock is Time.unscaledTime: every member first catches up with
-// the time passed since it was last looked at (and so does Update, if the engine calls it).
+// the time passed since it was last looked at.
 namespace UnityEngine
 {
 	public class AudioClip : Object
@@ -113,11 +113,6 @@ namespace UnityEngine
 		void OnDisable()
 		{
 			Stop();
-		}
-
-		void Update()
-		{
-			Sync();
 		}
 
 		// Catches up with the real time passed since the last look (none while paused; a clock

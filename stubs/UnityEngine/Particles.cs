@@ -4,7 +4,7 @@
 // stops once `duration` seconds of scaled time have passed. While it plays with emission on it
 // adds emissionRate particles a second; Emit adds some at once; each lives startLifetime seconds.
 // The system follows Time.time: every member first catches up with the time passed since it was
-// last looked at (and so does Update, if the engine calls it), so it needs no per-frame call.
+// last looked at, so it needs no per-frame call.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -149,11 +149,6 @@ namespace UnityEngine
 			Sync();
 			if (playOnAwake)
 				Play(false);
-		}
-
-		void Update()
-		{
-			Sync();
 		}
 
 		// Catches up with the scaled time passed since the last look (none while paused or while
