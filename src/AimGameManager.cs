@@ -145,7 +145,7 @@ public class AimGameManager : MonoBehaviour
         SerializeSystem.Serialize(false);
 
         //initialize the sound system
-        SoundManager.soundMode = AimGameManager.sInst.soundActive ? 1 : 2;
+        SoundManager.soundMode = AimGameManager.sInst.soundActive ? 1 : 0;
 
         // cap the frame rate
         Application.targetFrameRate = 60;
@@ -1331,7 +1331,7 @@ public class AimGameManager : MonoBehaviour
                         // After the clamp, for example, 28 s plus 5 s with a maximum of 30 gives
                         // 30, while the score still gains the full 5.
                         gameTime += Mathf.Max(1, pickup.countdownTime);
-                        players[0].score += Mathf.Max(1, pickup.countdownTime);
+                        players[0].SetScore(Mathf.Max(1, pickup.countdownTime), true);
                         SetCollected(1, true);
 
                         // clamp to max time

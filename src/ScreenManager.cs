@@ -639,8 +639,8 @@ public class ScreenManager : MonoBehaviour
 	public void Action_SettingsSoundToggle()
 	{
 		AimGameManager.sInst.soundActive = !AimGameManager.sInst.soundActive;
-		// soundMode 1 means sound is on and 2 means it is off.
-		SoundManager.soundMode = (AimGameManager.sInst.soundActive) ? 1 : 2;
+		// soundMode 1 means sound is on and 0 means it is off.
+		SoundManager.soundMode = (AimGameManager.sInst.soundActive) ? 1 : 0;
 		UpdateSoundIcons();
         SoundManager.sInst.PlaySound("UI_tick");
     }

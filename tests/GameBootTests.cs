@@ -42,17 +42,20 @@ namespace Tests
             Assert.True(p.Find("SoundTick").activeSelf);
             p.Click("BtnSound");
             Assert.False(p.Find("SoundTick").activeSelf);
-            Assert.Equal(2, SoundManager.soundMode);
+            Assert.Equal(0, SoundManager.soundMode);
             Assert.Contains("music: none", p.Describe());
             p.Click("BtnBack");
+            Assert.False(SoundManager.sInst.audioSet["UI_BACK"].isPlaying);
             Assert.False(Shown(S.ES_SETTINGS));
             Assert.Equal(S.ES_MAIN_MENU, ScreenManager.sInst.currentScreen);
 
             p = Start(folder: folder);
             Assert.False(AimGameManager.sInst.soundActive);
             p.Click("BtnSettings");
+            Assert.False(SoundManager.sInst.audioSet["UI_TICK"].isPlaying);
             p.Click("BtnSound");
             Assert.Contains("music: LL_Menu_Music", p.Describe());
+            Assert.True(SoundManager.sInst.audioSet["UI_TICK"].isPlaying);
         }
 
         [Fact]

@@ -154,6 +154,7 @@ namespace Tests
             HitSheep(p);
             Assert.InRange(Game.gameTime, time + left - 0.05f, time + left);
             Assert.Equal(score + left, Game.players[0].score, 3);
+            Assert.Equal(((int)(score + left)).ToString(), Game.players[0].scoreText.text);
             Assert.Equal("2", Game.survivalGoal.text);
             Assert.Contains("floater +" + Mathf.CeilToInt(left), p.Describe());
             Assert.True(InState(p, sheep.name, "Sheep_Hit"));
