@@ -317,7 +317,7 @@ public class AimPlayer : MonoBehaviour
             }
             else
             {
-                score = Settings.sInst.soloRoundStartTime;
+                SetScore(Settings.sInst.soloRoundStartTime, false);
                 AimGameManager.sInst.SetCollected(0, false);
             }
         }

@@ -105,6 +105,7 @@ namespace Tests
             Assert.Equal(G.EGS_INTRO, Game.gameState);
             Assert.Contains("ES_ROUND_START: Round | 1 | The classic ball. | Open grass. | Hit 3 sheep | Reward: 50 coins", p.Describe());
             Assert.Equal("3", Game.survivalGoal.text);
+            Assert.Equal("30", Game.players[0].scoreText.text);
             p.Seconds(2);
             Assert.Equal(G.EGS_INTRO, Game.gameState);
 
