@@ -23,10 +23,11 @@ public class AdManager : MonoBehaviour
     // Listen to IV events
     HZIncentivizedAd.AdDisplayListener iVideoListener = delegate(string adState, string adTag)
     {
-      // Only the complete and incomplete states reach the callback. Every other state is ignored.
+      // Only the complete, incomplete and failed states reach the callback. Every other state is
+      // ignored.
       if (adState.Equals("incentivized_result_complete"))
         AdWatched();
-      if (adState.Equals("incentivized_result_incomplete"))
+      if (adState.Equals("incentivized_result_incomplete") || adState.Equals("failed"))
         AdFailed();
     };
 

@@ -285,7 +285,7 @@ public class AimGameManager : MonoBehaviour
             llamaTextures[idx] = Resources.Load(llamaTextureNames[idx], typeof(Texture2D)) as Texture2D;
         }
 
-        Global.Assert(llamaTextureNames[idx] != null, "Failed to load Llama Texture: " + idx + " (" + llamaTextureNames[idx] + ")");
+        Global.Assert(llamaTextures[idx] != null, "Failed to load Llama Texture: " + idx + " (" + llamaTextureNames[idx] + ")");
 
         return (llamaTextures[idx]);
     }

@@ -1039,9 +1039,9 @@ public class AimPlayer : MonoBehaviour
         }
         else
         {
-            // A miss with the head nearest uses the front leg instead. No flash is shown, and the
-            // ball is not touched.
-            FireJoint((nearestMissHitNode == 0) ? 2 : nearestMissHitNode, false);
+            // A miss with the head nearest, or with no joint found (no ball in play), uses the front
+            // leg instead. No flash is shown, and the ball is not touched.
+            FireJoint((nearestMissHitNode <= 0) ? 2 : nearestMissHitNode, false);
         }
     }
 
@@ -1065,9 +1065,9 @@ public class AimPlayer : MonoBehaviour
         // Each hit beyond the first in a combo raises the multiplier by multiHitSpecialMultiplier.
         float mul = comboLogger.hitCount > 1 ? 1.0f + ((comboLogger.hitCount - 1) * Settings.sInst.multiHitSpecialMultiplier) : 1.0f;
         float oldFill = specialBar;
-        specialBar += amt;
+        specialBar += amt * mul;
         // The total keeps counting past the clamp, so it tracks all the fill ever earned.
-        specialBarTotal += amt;
+        specialBarTotal += amt * mul;
         if (specialBar >= 1.0f)
         {
             specialBar = 1.0f;

@@ -17,8 +17,8 @@ public class CharacterFrame : MonoBehaviour
     
     public void Reset()
     {
-        Select(false);
         picked = false;
+        Select(false);
         GetComponent<Button>().interactable = true;
     }
 

@@ -102,6 +102,8 @@ public class ComboPanelController : MonoBehaviour
             comboCountText.text = "<size=64>" + hitCount.ToString() + "</size><size=32>" + Localization.GetText("#COMBO_HIT") + "</size>";
             SetReportText(hitCount);
             shownTime = Time.time;
+            // A new combo cancels a hide still pending from the last one.
+            slideOff = false;
         }
 
         return returnValue;

@@ -13,10 +13,9 @@ public class FingerDragHandler {
 	public int stateStartFrame;
 
 	/// <summary>
-	/// Set to -1 on release; until then a button is held. It starts at 0, so its first release acts
-	/// on button 0.
+	/// -1 while no button is held: from the start and after each release.
 	/// </summary>
-	private int pressedButtonIndex;		// index of the pressed button
+	private int pressedButtonIndex = -1;		// index of the pressed button
 	private	bool	touching;
 	private bool dragableTouch = true;
 

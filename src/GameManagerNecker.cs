@@ -28,7 +28,8 @@ public class GameManagerNecker : MonoBehaviour
 	public float startBallMaxVelocity = 35;
 
 	/// <summary>
-	/// Indexed by touch slot. It holds up to 32 simultaneous touches.
+	/// Indexed by finger id, so a touch keeps its side and last point while others lift. It holds
+	/// finger ids up to 31.
 	/// </summary>
 	Vector2[] lastTouchPoint = new Vector2[32];
 	int[] touchSide = new int[32];
@@ -56,7 +57,7 @@ public class GameManagerNecker : MonoBehaviour
 				// The left half of the screen maps to side 0 and the right half to side 1. The
 				// side is fixed at press and kept until release.
 				touchSide[0] = Input.mousePosition.x < Screen.width * 0.5f ? 0 : 1;
-				players[0].ProcessFinger(TouchPhase.Began, Input.mousePosition, (Vector2)Input.mousePosition - lastMousePos, 0);
+				players[touchSide[0]].ProcessFinger(TouchPhase.Began, Input.mousePosition, (Vector2)Input.mousePosition - lastMousePos, 0);
 			}
 			else if (Input.GetMouseButtonUp(0))
 			{
@@ -75,18 +76,19 @@ public class GameManagerNecker : MonoBehaviour
 		int iTouch = 0;
 		for (int i = 0; i < Input.touchCount; i++)
 		{
+			int id = Input.touches[i].fingerId;
 			if (Input.touches[i].phase == TouchPhase.Began)
 			{
-				lastTouchPoint[i] = Input.touches[i].position;
+				lastTouchPoint[id] = Input.touches[i].position;
 				// The side is chosen when the touch begins and kept for its whole life, even if
 				// the finger crosses the middle.
-				touchSide[i] = Input.touches[i].position.x < Screen.width * 0.5f ? 0 : 1;
+				touchSide[id] = Input.touches[i].position.x < Screen.width * 0.5f ? 0 : 1;
 			}
-			players[touchSide[i]].ProcessFinger(Input.touches[i].phase, Input.touches[i].position, Input.touches[i].position - lastTouchPoint[i], iTouch);
+			players[touchSide[id]].ProcessFinger(Input.touches[i].phase, Input.touches[i].position, Input.touches[i].position - lastTouchPoint[id], iTouch);
 			iTouch++;
 			// Deltas are measured from the previous frame's position, not from where the touch
 			// began.
-			lastTouchPoint[i] = Input.touches[i].position;
+			lastTouchPoint[id] = Input.touches[i].position;
 		}
 	}
 	

@@ -197,6 +197,7 @@ public class IAPManager : MonoBehaviour
             || (titleDataStatus == IAPStatus.Pending))
         {
             Global.DebugLogError("Initialise called before last call had completed, ignoring call");
+            NotLoggedInMessage(onFailure);
             return;
         }
 
@@ -611,9 +612,10 @@ public class IAPManager : MonoBehaviour
             foreach (IAPProduct p in realMoneyProducts)
             {
 
-                if (p.productId == productId)
+                if (p.productId.ToUpper() == productId.ToUpper())
                 {
-                    price = Decimal.Parse(p.price);
+                    // The store's price may carry a currency symbol and a decimal comma.
+                    Decimal.TryParse(System.Text.RegularExpressions.Regex.Replace(p.price, "[^0-9.,]", "").Replace(',', '.'), NumberStyles.Number, CultureInfo.InvariantCulture, out price);
                     productCurrencyCode = p.currencyCode;
                 }
             }
@@ -836,7 +838,7 @@ public class IAPManager : MonoBehaviour
 
                     if (dictionary[discountKey] != null)
                     {
-                        discountPercentages.Add(i.ItemId, float.Parse((string)dictionary[discountKey]));
+                        discountPercentages[i.ItemId] = float.Parse((string)dictionary[discountKey]);
                     }
                 }
 

@@ -71,7 +71,7 @@ public class Kicker : MonoBehaviour
 				float strength = (kickPivot.transform.position - AimGameManager.sInst.ball.transform.position).magnitude / Settings.sInst.arrowMaxLength;
 				
 				// Maps that fraction linearly onto the min to max kick strength.
-				strength = AimGameManager.sInst.players[0].GetComponent<AimPlayer>().minKickStrength + ((AimGameManager.sInst.players[0].GetComponent<AimPlayer>().maxKickStrength - AimGameManager.sInst.players[0].GetComponent<AimPlayer>().minKickStrength) * strength);
+				strength = AimGameManager.sInst.players[playerNo].GetComponent<AimPlayer>().minKickStrength + ((AimGameManager.sInst.players[playerNo].GetComponent<AimPlayer>().maxKickStrength - AimGameManager.sInst.players[playerNo].GetComponent<AimPlayer>().minKickStrength) * strength);
 				
 				//kick the ball forwards:
 				Vector3 kickDir = new Vector3 (Mathf.Cos (kickAngle * Mathf.Deg2Rad), Mathf.Sin (kickAngle * Mathf.Deg2Rad), 0f);

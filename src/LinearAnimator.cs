@@ -145,10 +145,12 @@ public class LinearAnimator : MonoBehaviour
             switch (anim.axis)
             {
                 case eAnimateAxis.EAA_X:
+                case eAnimateAxis.EAA_Y:
+                case eAnimateAxis.EAA_Z:
                     Vector3 posn = transform.localPosition;
                     // The value is curve(t/duration) * scale, negated when flipped; curve 0.5 with
-                    // scale 200 flipped gives -100. Only x changes.
-                    posn.x = animatorSets[anim.animatorSet].linearAnim.Evaluate(anim.__time / anim.duration) * animatorSets[anim.animatorSet].scale * (anim.flipped ? -1 : 1);
+                    // scale 200 flipped gives -100. Only the animated axis changes.
+                    posn[(int)anim.axis] = animatorSets[anim.animatorSet].linearAnim.Evaluate(anim.__time / anim.duration) * animatorSets[anim.animatorSet].scale * (anim.flipped ? -1 : 1);
                     transform.localPosition = posn;
                     break;
 

@@ -96,7 +96,7 @@ public class PlayerSelectSurvival : MonoBehaviour {
 		case 1: //fade out state
 			bool finishedFadeOut = false;
 
-			if(cameo != null)
+			if(cameoFade != null)
 			{
 				// At a rate of 4 per second, a full fade from 1 to 0 takes a quarter second.
 				cameoFade.alpha = Mathf.Clamp01(cameoFade.alpha - Time.deltaTime * cameoFadeRate);

@@ -69,8 +69,8 @@ public class PurchaseManager : MonoBehaviour {
 		ScreenManager.sInst.SetCurrentScreen(ScreenManager.eScreens.ES_PURCHASE_BUY);
 
 		// The select set is hidden under the popup. hidTick records this so ClosePurchase shows it
-		// again.
-		hidTick = ScreenManager.sInst.IsScreenActive(ScreenManager.eScreens.ES_SELECT_SET);
+		// again, also when the not-enough popup hid it first.
+		hidTick |= ScreenManager.sInst.IsScreenActive(ScreenManager.eScreens.ES_SELECT_SET);
 		if(hidTick)
 			ScreenManager.sInst.HideScreenSingle(ScreenManager.eScreens.ES_SELECT_SET);
 

@@ -133,9 +133,9 @@ public class ScrollRectSnap : MonoBehaviour
 
 	private void DragEnd()
 	{
-		// The nearest page comes from the horizontal position only, and vertical snapping reuses
-		// that index.
-		int target = FindNearest(scroll.horizontalNormalizedPosition, points);
+		// The nearest page comes from the horizontal position, or from the vertical one when the
+		// rect scrolls only vertically.
+		int target = FindNearest(scroll.horizontal ? scroll.horizontalNormalizedPosition : scroll.verticalNormalizedPosition, points);
 
 		DragEnd(target);
 	}
@@ -150,8 +150,8 @@ private void DragEnd(int target)
 		{
 			if (snapInH)
 			{
-				// A position at or past either end starts no snap.
-				if (scroll.horizontalNormalizedPosition > 0 && scroll.horizontalNormalizedPosition < 1)
+				// A position at or past either end starts no snap, unless the page changes.
+				if (scroll.horizontalNormalizedPosition > 0 && scroll.horizontalNormalizedPosition < 1 || target != index)
 				{
 				targetH = points[target];
 				LerpH = true;
@@ -163,7 +163,7 @@ private void DragEnd(int target)
 		{
 			if (snapInV)
 			{
-				if (scroll.verticalNormalizedPosition > 0 && scroll.verticalNormalizedPosition < 1)
+				if (scroll.verticalNormalizedPosition > 0 && scroll.verticalNormalizedPosition < 1 || target != index)
 				{
 				targetV = points[target];
 				LerpV = true;

@@ -23,7 +23,7 @@ public class SetupManager : MonoBehaviour
 
 	public GameObject LoadLevel(string levelName)
 	{
-		if (loadedLevel != null && loadedLevel.name == levelName)
+		if (loadedLevel != null && loadedLevel.name == levelName + "(Clone)")
 		{
 			return loadedLevel;
 		}

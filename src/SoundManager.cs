@@ -145,7 +145,7 @@ public class SoundManager : MonoBehaviour
 				// it restarts.
 				if (interrupt || !s.isPlaying)
 				{
-					s.Play((ulong)(44100.0f * delay / s.clip.frequency));
+					s.Play((ulong)(44100.0f * delay));
 					s.pitch = pitch;
 					s.volume = volume;
 				}

@@ -60,13 +60,15 @@ public class UIFader : MonoBehaviour
         }
         else if (fadeDir < 0)
         {
-            // Negative direction lowers alpha. It ends with the whole object switched off.
-            fadeValue -= dt / fadeTime;
+            // Negative direction lowers alpha. It ends with the whole object switched off and the
+            // component disabled.
+            fadeValue -= dt / currFadeTime;
 
             if (fadeValue <= 0f)
             {
                 fadeValue = 0f;
                 fadeDir = 0;
+                enabled = false;
                 gameObject.SetActive(false);
             }
 

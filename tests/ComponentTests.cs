@@ -162,7 +162,12 @@ namespace Tests
             Assert.True(UIFader.IsFinished() && fader.gameObject.activeSelf && fader.color.a == 1);
             UIFader.SetFader(false);
             p.Seconds(0.6f);
-            Assert.False(fader.gameObject.activeSelf);
+            Assert.True(!fader.gameObject.activeSelf && UIFader.IsFinished());
+            UIFader.SetFader(false, 0, 1f, true);
+            p.Seconds(0.6f);
+            Assert.True(fader.gameObject.activeSelf && !UIFader.IsFinished());
+            p.Seconds(0.5f);
+            Assert.True(!fader.gameObject.activeSelf && UIFader.IsFinished());
 
             NumberText coins = C<NumberText>(p, "CoinsText");
             TextAccessor shown = coins.GetComponent<TextAccessor>();
@@ -195,16 +200,16 @@ namespace Tests
         }
 
         [Fact]
-        public void DraggedHelpSettlesOnTheNearestPageAndSetIndexSnapsOnlyFromBetweenTheEnds()
+        public void DraggedHelpSettlesOnTheNearestPageAndSetIndexSnapsToTheClampedPage()
         {
             Player p = Start();
             p.Click("BtnSettings");
             p.Click("BtnHelp");
             ScrollRectSnap snap = C<ScrollRectSnap>(p, "Help");
-            snap.SetIndex(2);
-            p.Seconds(1);
-            Assert.Equal(0, AimGameManager.sInst.helpSelector.CurrentScreen());
-            Assert.True(p.Drag("HelpPage1", -300, 0));
+            snap.SetIndex(2);                                   // from the first page, at rest
+            p.Seconds(2);
+            Assert.True(snap.index == 2 && AimGameManager.sInst.helpSelector.CurrentScreen() == 2);
+            Assert.True(p.Drag("HelpPage2", 300, 0));
             p.Seconds(3);
             Assert.True(snap.index == 1 && AimGameManager.sInst.helpSelector.CurrentScreen() == 1);
             snap.SetIndex(5);

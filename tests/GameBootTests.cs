@@ -56,6 +56,11 @@ namespace Tests
             p.Click("BtnSound");
             Assert.Contains("music: LL_Menu_Music", p.Describe());
             Assert.True(SoundManager.sInst.audioSet["UI_TICK"].isPlaying);
+
+            AudioSource back = SoundManager.sInst.audioSet["UI_BACK"];
+            SoundManager.sInst.PlaySoundDelayed("UI_back", 1f);
+            p.Seconds(0.5f);
+            Assert.True(back.isPlaying && back.time == 0);
         }
 
         [Fact]
@@ -72,6 +77,11 @@ namespace Tests
             p.Click("BtnHelp");
             Assert.True(Shown(S.ES_HELP) && !Shown(S.ES_SETTINGS) && Shown(S.ES_BACK_SET) && !Shown(S.ES_SELECT_SET));
             p.Click("HelpNext");
+            p.Seconds(1);
+            Assert.Equal(1, AimGameManager.sInst.helpSelector.CurrentScreen());
+            p.Click("HelpNext");
+            p.Seconds(1);
+            p.Click("HelpPrev");
             p.Seconds(1);
             Assert.Equal(1, AimGameManager.sInst.helpSelector.CurrentScreen());
             p.Click("BtnBack");

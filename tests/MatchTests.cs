@@ -119,6 +119,10 @@ namespace Tests
         public void TouchesKeysAndPadsWalkJumpAndDash()
         {
             Player p = Playing();
+            p.Touch(0, TouchPhase.Began, 640, 300);             // off every button, then onto P1Left
+            p.Touch(0, TouchPhase.Moved, 80, 80);
+            Assert.Equal(FingerDrag.eButtonStates.EBS_OFF, FingerDrag.sInst.ButtonState(0));
+            p.Touch(0, TouchPhase.Ended, 80, 80);
             p.Touch(0, TouchPhase.Began, 250, 80);              // P1Right
             p.Seconds(0.3f);
             Assert.True(P(0).transform.position.x > 0 && In(0, "Llama_Walk") && SoundManager.sInst.IsSoundPlaying("P1_walk_forward"));
@@ -169,6 +173,10 @@ namespace Tests
             Assert.Contains("bales: Bale0 1 hit, Bale1 0 hits", p.Describe());
             p.Collide(Ball, "Bale0", new Vector3(0, -5, 0));
             Assert.Contains("bales: Bale0 broken, Bale1 0 hits", p.Describe());
+
+            G.ball.GetComponent<Rigidbody>().isKinematic = true;   // held, as in the countdown
+            p.Key("e");
+            Assert.True(Engine.exceptions.Count == 0 && In(0, "llama_Front_Leg_Kick"));
         }
 
         [Fact]

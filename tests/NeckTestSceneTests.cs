@@ -39,6 +39,23 @@ namespace Tests
             Assert.Equal(Neck(p, "Neck2").neckLength, NeckTestScene.Reach(Neck(p, "Neck2")), 3);
             Assert.True(Head(p, "Neck2").x < 4);
             Assert.Equal(head1, Head(p, "Neck1"));
+
+            // Two fingers, one a side: the left one lifts, and the right one still drags player two.
+            Touch left = new Touch { fingerId = 0, phase = TouchPhase.Began, position = new Vector2(320, 360) };
+            Touch right = new Touch { fingerId = 1, phase = TouchPhase.Began, position = new Vector2(960, 360) };
+            Input.SetTouches(left, right);
+            p.Frames(1);
+            left.phase = TouchPhase.Ended;
+            right.phase = TouchPhase.Stationary;
+            Input.SetTouches(left, right);
+            p.Frames(1);
+            Vector3 head2 = Head(p, "Neck2");
+            right.phase = TouchPhase.Moved;
+            right.position = new Vector2(960, 324);
+            Input.SetTouches(right);
+            p.Frames(1);
+            Assert.Equal(head1, Head(p, "Neck1"));
+            Assert.NotEqual(head2, Head(p, "Neck2"));
         }
 
         [Fact]

@@ -63,21 +63,32 @@ namespace Tests
         [InlineData(false)]
         public void APurchaseTheServerRefusesSaysSoAndReEnablesBuy(bool signedInAtBoot)
         {
-            Player p = Survival(signedInAtBoot ? 1000 : 0, online: signedInAtBoot);
-            if (!signedInAtBoot) IAPManager.instance.AddCoins(1000, () => { });
+            Player p = Survival(signedInAtBoot ? 2000 : 0, online: signedInAtBoot);
+            if (!signedInAtBoot) IAPManager.instance.AddCoins(2000, () => { });
+            // A sale on the sombrero: each sync of the shop reads its discount again.
+            PlayFab.StandInServer.AddCatalogItem(Catalog.ItemsCatalog, SetupManager.sInst.items[1].playfabID, 300, "{\"DISCOUNT_PERCENTAGE\":\"10\"}");
             p.Seconds(1);
             p.Click(Sombrero);
             PlayFab.StandInServer.Online = false;
             p.Click("BtnBuy");
             Assert.Equal("The item could not be bought.", Message());
             Assert.True(p.Find("BtnBuy").activeInHierarchy && !p.Find("BuySpinner").activeSelf);
-            Assert.Equal(1000, Coins);
+            Assert.Equal(2000, Coins);
             Assert.False(SetupManager.sInst.items[1].bought);
 
             PlayFab.StandInServer.Online = true;
             p.Click("BtnBuy");
             Assert.True(Shown(S.ES_PURCHASE_BOUGHT));
             Assert.True(SetupManager.sInst.items[1].bought);
+
+            p.Click("BtnBoughtOk");
+            p.Click(Scarf);
+            PlayFab.StandInServer.Online = false;
+            p.Click("BtnBuy");
+            PlayFab.StandInServer.Online = true;
+            p.Click("BtnBuy");
+            Assert.True(Shown(S.ES_PURCHASE_BOUGHT) && SetupManager.sInst.items[2].bought);
+            Assert.Equal(900, Coins);
         }
 
         [Theory]
@@ -134,7 +145,7 @@ namespace Tests
         }
 
         [Fact]
-        public void CoinPackPageOpensOnceSignedInWithThePacksAndAnUnpaidPurchaseLeavesTheBalance()
+        public void CoinPackPageOpensOnceSignedInWithThePacksAnUnpaidPurchaseLeavesTheBalanceAndAPaidOneAddsThePack()
         {
             Player p = Start(online: false);
             p.Seconds(3);
@@ -143,15 +154,25 @@ namespace Tests
             Assert.Equal("Not connected to the game server.", Message());
 
             p.Seconds(3);
+            // An Android store gives the price as the device shows it.
+            Prime31.IAP.StandInAddProduct(Catalog.CoinPackIds[1].ToLower(), "2,99 €", "EUR");
             PlayFab.StandInServer.Online = true;
             p.Click("BtnCoins");
             Assert.True(Shown(S.ES_COIN_PACK_BUY));
-            Assert.Contains(Packs, p.Describe());
+            Assert.Contains(Packs.Replace("2.99", "2,99 €"), p.Describe());
             p.Click("CoinPack0/CoinPackButton(Clone)");
             Assert.Equal("The purchase did not go through.", Message());
             Assert.Equal(0, Coins);
             Assert.False(Shown(S.ES_COIN_PACK_BUY));
             Assert.Equal(S.ES_MAIN_MENU, ScreenManager.sInst.currentScreen);
+
+            p.Seconds(3);
+            p.Click("BtnCoins");
+            Prime31.IAP.StandInSetPaysForTests(true);
+            p.Click("CoinPack1/CoinPackButton(Clone)");
+            Assert.Equal(3500, Coins);
+            var sale = UnityEngine.Cloud.Analytics.UnityAnalytics.events.FindLast(e => e.name == "Transaction").data;
+            Assert.True((decimal)sale["amount"] == 2.99m && (string)sale["currency"] == "EUR");
         }
 
         [Fact]

@@ -40,7 +40,7 @@ namespace Tests
         }
 
         static Pickup Sheep() { return Array.Find(Game.levelData.singlePickups, s => s.gameObject.activeSelf && s.GetComponent<Collider>().enabled); }
-        static void HitSheep(Player p) { p.Collide("BALL_FOOTBALL(Clone)", Sheep().name, new Vector3(0, -5, 0)); }
+        static void HitSheep(Player p) { p.Collide(Game.ball.name, Sheep().name, new Vector3(0, -5, 0)); }
 
         /// <summary>A kick, the goal set one short (TestKeys' S), and the last sheep.</summary>
         static void WinRound(Player p)
@@ -241,6 +241,12 @@ namespace Tests
             WinRound(p);
             p.Seconds(10);
             Assert.Contains("ES_ROUND_START: Round | 4 | Light and bouncy. | Cold and slippery. | Hit 8 sheep | Reward: 200 coins", p.Describe());
+            GameObject level = Game.levelData.gameObject;
+            p.Seconds(5);
+            WinRound(p);
+            p.Seconds(10);
+            Assert.Contains("ES_ROUND_START: Round | 5 |", p.Describe());
+            Assert.Same(level, Game.levelData.gameObject);
         }
 
         [Fact]

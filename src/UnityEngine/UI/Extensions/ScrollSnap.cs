@@ -8,7 +8,7 @@ namespace UnityEngine.UI.Extensions
 {
     /// <summary>
     /// Pages are the direct children of the ScrollRect content. Page numbers used with the page
-    /// dots and the public next/previous methods count from 1.
+    /// dots count from 1; CurrentScreen and the next/previous methods count from 0.
     /// </summary>
     [RequireComponent(typeof (ScrollRect))]
     [AddComponentMenu("UI/Extensions/Scroll Snap")]
@@ -90,9 +90,9 @@ namespace UnityEngine.UI.Extensions
                 for (var i = 0; i < _screens; i++)
                 {
                     if (vertical) {
-                        _scroll_rect.verticalNormalizedPosition = (float) i/(float) (_screens-1);
+                        _scroll_rect.verticalNormalizedPosition = (float) i/(float) Mathf.Max(_screens-1, 1);
                     } else {
-                        _scroll_rect.horizontalNormalizedPosition = (float) i/(float) (_screens-1);
+                        _scroll_rect.horizontalNormalizedPosition = (float) i/(float) Mathf.Max(_screens-1, 1);
                     }
                     _positions.Add(_screensContainer.localPosition);
                 }
@@ -100,9 +100,9 @@ namespace UnityEngine.UI.Extensions
  
             if (vertical) {
                 // _startingScreen counts from 1, so screen 1 maps to normalized position 0.
-                _scroll_rect.verticalNormalizedPosition = (float) (_startingScreen - 1) /(float) (_screens - 1);
+                _scroll_rect.verticalNormalizedPosition = (float) (_startingScreen - 1) /(float) Mathf.Max(_screens - 1, 1);
             } else {
-                _scroll_rect.horizontalNormalizedPosition = (float) (_startingScreen - 1) /(float) (_screens - 1);
+                _scroll_rect.horizontalNormalizedPosition = (float) (_startingScreen - 1) /(float) Mathf.Max(_screens - 1, 1);
             }
  
             if (vertical) {
