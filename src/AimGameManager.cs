@@ -347,7 +347,7 @@ public class AimGameManager : MonoBehaviour
 
     void JoystickKeys()
     {
-        for (int i = 0; i < 2; i++)
+        for (int i = 0; i < FingerDrag.numPlayers; i++)
         {
             // Each stick direction keeps its own flag, so axisPressed holds four entries: index
             // i*2 for left and i*2+1 for right. Stick i drives buttons i*4 (left) and i*4+1
@@ -356,32 +356,32 @@ public class AimGameManager : MonoBehaviour
             {
                 if (!axisPressed[0 + i * 2])
                 {
-                    FingerDrag.sInst.SetButtonState(0 + i * 4, FingerDrag.eButtonStates.EBS_BEGAN);
+                    FingerDrag.sInst.SetButtonState(0 + i * FingerDrag.numButtons, FingerDrag.eButtonStates.EBS_BEGAN);
                 }
                 else
                 {
-                    FingerDrag.sInst.SetButtonState(0 + i * 4, FingerDrag.eButtonStates.EBS_MOVING);
+                    FingerDrag.sInst.SetButtonState(0 + i * FingerDrag.numButtons, FingerDrag.eButtonStates.EBS_MOVING);
                 }
             }
             else if (axisPressed[0 + i * 2])
             {
-                FingerDrag.sInst.SetButtonState(0 + i * 4, FingerDrag.eButtonStates.EBS_ENDED);
+                FingerDrag.sInst.SetButtonState(0 + i * FingerDrag.numButtons, FingerDrag.eButtonStates.EBS_ENDED);
             }
 
             if (Input.GetAxis("A" + (i + 1) + "_Horizontal") > 0)
             {
                 if (!axisPressed[1 + i * 2])
                 {
-                    FingerDrag.sInst.SetButtonState(1 + i * 4, FingerDrag.eButtonStates.EBS_BEGAN);
+                    FingerDrag.sInst.SetButtonState(1 + i * FingerDrag.numButtons, FingerDrag.eButtonStates.EBS_BEGAN);
                 }
                 else
                 {
-                    FingerDrag.sInst.SetButtonState(1 + i * 4, FingerDrag.eButtonStates.EBS_MOVING);
+                    FingerDrag.sInst.SetButtonState(1 + i * FingerDrag.numButtons, FingerDrag.eButtonStates.EBS_MOVING);
                 }
             }
             else if (axisPressed[1 + i * 2])
             {
-                FingerDrag.sInst.SetButtonState(1 + i * 4, FingerDrag.eButtonStates.EBS_ENDED);
+                FingerDrag.sInst.SetButtonState(1 + i * FingerDrag.numButtons, FingerDrag.eButtonStates.EBS_ENDED);
             }
 
             // The flags are refreshed only after the state calls above. This lets the next frame
@@ -1160,7 +1160,7 @@ public class AimGameManager : MonoBehaviour
                     GUI.Button(new Rect(495, 80, 95, 35), "BALLV:" + ball.GetComponent<ClampVelocity>().maxVelocity + "\n");
                 }
 
-                if (AimGameManager.oldGameMode == 0)
+                if (AimGameManager.oldGameMode == (int)eGameMode.EGM_MULTIPLAYER)
                 {
                     // Animation Speed
                     LlamaController.FRAME_POSE_TRANSITION_TIME = GUI.HorizontalSlider(new Rect(0, 120, 195, 35), LlamaController.FRAME_POSE_TRANSITION_TIME, 0.01f, 20);

@@ -413,10 +413,10 @@ public class AimPlayer : MonoBehaviour
         BallTrackingV2();
 
         // Up initiates jump
-        if ((FingerDrag.sInst.ButtonState(((int)playerNo * 4) + 0) == FingerDrag.eButtonStates.EBS_BEGAN && FingerDrag.sInst.ButtonState(((int)playerNo * 4) + 1) == FingerDrag.eButtonStates.EBS_MOVING) ||
-            (FingerDrag.sInst.ButtonState(((int)playerNo * 4) + 1) == FingerDrag.eButtonStates.EBS_BEGAN && FingerDrag.sInst.ButtonState(((int)playerNo * 4) + 0) == FingerDrag.eButtonStates.EBS_MOVING) ||
-            (FingerDrag.sInst.ButtonState(((int)playerNo * 4) + 1) == FingerDrag.eButtonStates.EBS_BEGAN && FingerDrag.sInst.ButtonState(((int)playerNo * 4) + 0) == FingerDrag.eButtonStates.EBS_BEGAN) ||
-            FingerDrag.sInst.ButtonState(((int)playerNo * 4) + 3) == FingerDrag.eButtonStates.EBS_BEGAN)
+        if ((FingerDrag.sInst.ButtonState((playerNo * FingerDrag.numButtons) + 0) == FingerDrag.eButtonStates.EBS_BEGAN && FingerDrag.sInst.ButtonState((playerNo * FingerDrag.numButtons) + 1) == FingerDrag.eButtonStates.EBS_MOVING) ||
+            (FingerDrag.sInst.ButtonState((playerNo * FingerDrag.numButtons) + 1) == FingerDrag.eButtonStates.EBS_BEGAN && FingerDrag.sInst.ButtonState((playerNo * FingerDrag.numButtons) + 0) == FingerDrag.eButtonStates.EBS_MOVING) ||
+            (FingerDrag.sInst.ButtonState((playerNo * FingerDrag.numButtons) + 1) == FingerDrag.eButtonStates.EBS_BEGAN && FingerDrag.sInst.ButtonState((playerNo * FingerDrag.numButtons) + 0) == FingerDrag.eButtonStates.EBS_BEGAN) ||
+            FingerDrag.sInst.ButtonState((playerNo * FingerDrag.numButtons) + 3) == FingerDrag.eButtonStates.EBS_BEGAN)
         {
             Jump();
         }
@@ -427,13 +427,13 @@ public class AimPlayer : MonoBehaviour
         {
             float newHorVel = 0;
             // allow left / right movement
-            if (FingerDrag.sInst.ButtonState(((int)playerNo * 4) + 0) == FingerDrag.eButtonStates.EBS_BEGAN ||
-                FingerDrag.sInst.ButtonState(((int)playerNo * 4) + 0) == FingerDrag.eButtonStates.EBS_MOVING)
+            if (FingerDrag.sInst.ButtonState((playerNo * FingerDrag.numButtons) + 0) == FingerDrag.eButtonStates.EBS_BEGAN ||
+                FingerDrag.sInst.ButtonState((playerNo * FingerDrag.numButtons) + 0) == FingerDrag.eButtonStates.EBS_MOVING)
             {
                 newHorVel += -moveSpeed;
             }
-            if (FingerDrag.sInst.ButtonState(((int)playerNo * 4) + 1) == FingerDrag.eButtonStates.EBS_BEGAN ||
-                FingerDrag.sInst.ButtonState(((int)playerNo * 4) + 1) == FingerDrag.eButtonStates.EBS_MOVING)
+            if (FingerDrag.sInst.ButtonState((playerNo * FingerDrag.numButtons) + 1) == FingerDrag.eButtonStates.EBS_BEGAN ||
+                FingerDrag.sInst.ButtonState((playerNo * FingerDrag.numButtons) + 1) == FingerDrag.eButtonStates.EBS_MOVING)
             {
                 newHorVel += moveSpeed;
             }
@@ -449,14 +449,14 @@ public class AimPlayer : MonoBehaviour
             // damping in FixedUpdate.
             float hv = 0;
             // Horizontal movement
-            if (FingerDrag.sInst.ButtonState(((int)playerNo * 4) + 0) == FingerDrag.eButtonStates.EBS_BEGAN ||
-            FingerDrag.sInst.ButtonState(((int)playerNo * 4) + 0) == FingerDrag.eButtonStates.EBS_MOVING)
+            if (FingerDrag.sInst.ButtonState((playerNo * FingerDrag.numButtons) + 0) == FingerDrag.eButtonStates.EBS_BEGAN ||
+            FingerDrag.sInst.ButtonState((playerNo * FingerDrag.numButtons) + 0) == FingerDrag.eButtonStates.EBS_MOVING)
             {
                 hv--;
             }
 
-            if (FingerDrag.sInst.ButtonState(((int)playerNo * 4) + 1) == FingerDrag.eButtonStates.EBS_BEGAN ||
-                FingerDrag.sInst.ButtonState(((int)playerNo * 4) + 1) == FingerDrag.eButtonStates.EBS_MOVING)
+            if (FingerDrag.sInst.ButtonState((playerNo * FingerDrag.numButtons) + 1) == FingerDrag.eButtonStates.EBS_BEGAN ||
+                FingerDrag.sInst.ButtonState((playerNo * FingerDrag.numButtons) + 1) == FingerDrag.eButtonStates.EBS_MOVING)
             {
                 hv++;
             }
@@ -471,32 +471,32 @@ public class AimPlayer : MonoBehaviour
         if (jumping != eJumpState.EJS_SINGLE_JUMP && jumping != eJumpState.EJS_DOUBLE_JUMP)
         {
             // Check forward dashing!
-            if (FingerDrag.sInst.buttonUpTimeHistory[playerNo * 4, 1] != 0)
+            if (FingerDrag.sInst.buttonUpTimeHistory[playerNo * FingerDrag.numButtons, 1] != 0)
             {
-                if (FingerDrag.sInst.ButtonState((playerNo * 4) + 0) == FingerDrag.eButtonStates.EBS_ENDED)
+                if (FingerDrag.sInst.ButtonState((playerNo * FingerDrag.numButtons) + 0) == FingerDrag.eButtonStates.EBS_ENDED)
                 {
                     // Compares the last two release times of the left button. For example,
                     // releases 0.15 s apart with doubleTapTime 0.2 dash. The history is then
                     // zeroed so a third tap can't pair with the second.
-                    if (FingerDrag.sInst.buttonUpTimeHistory[playerNo * 4, 0] - FingerDrag.sInst.buttonUpTimeHistory[playerNo * 4, 1] <= Settings.sInst.doubleTapTime)
+                    if (FingerDrag.sInst.buttonUpTimeHistory[playerNo * FingerDrag.numButtons, 0] - FingerDrag.sInst.buttonUpTimeHistory[playerNo * FingerDrag.numButtons, 1] <= Settings.sInst.doubleTapTime)
                     {
                         Dash(true);
-                        FingerDrag.sInst.buttonUpTimeHistory[playerNo * 4, 1] = 0;
-                        FingerDrag.sInst.buttonUpTimeHistory[playerNo * 4, 0] = 0;
+                        FingerDrag.sInst.buttonUpTimeHistory[playerNo * FingerDrag.numButtons, 1] = 0;
+                        FingerDrag.sInst.buttonUpTimeHistory[playerNo * FingerDrag.numButtons, 0] = 0;
                     }
                 }
             }
 
             // Check backward dashing!
-            if (FingerDrag.sInst.buttonUpTimeHistory[playerNo * 4 + 1, 0] != 0)
+            if (FingerDrag.sInst.buttonUpTimeHistory[playerNo * FingerDrag.numButtons + 1, 0] != 0)
             {
-                if (FingerDrag.sInst.ButtonState((playerNo * 4) + 1) == FingerDrag.eButtonStates.EBS_ENDED)
+                if (FingerDrag.sInst.ButtonState((playerNo * FingerDrag.numButtons) + 1) == FingerDrag.eButtonStates.EBS_ENDED)
                 {
-                    if (FingerDrag.sInst.buttonUpTimeHistory[playerNo * 4 + 1, 0] - FingerDrag.sInst.buttonUpTimeHistory[playerNo * 4 + 1, 1] <= Settings.sInst.doubleTapTime)
+                    if (FingerDrag.sInst.buttonUpTimeHistory[playerNo * FingerDrag.numButtons + 1, 0] - FingerDrag.sInst.buttonUpTimeHistory[playerNo * FingerDrag.numButtons + 1, 1] <= Settings.sInst.doubleTapTime)
                     {
                         Dash(false);
-                        FingerDrag.sInst.buttonUpTimeHistory[playerNo * 4 + 1, 1] = 0;
-                        FingerDrag.sInst.buttonUpTimeHistory[playerNo * 4 + 1, 0] = 0;
+                        FingerDrag.sInst.buttonUpTimeHistory[playerNo * FingerDrag.numButtons + 1, 1] = 0;
+                        FingerDrag.sInst.buttonUpTimeHistory[playerNo * FingerDrag.numButtons + 1, 0] = 0;
                     }
                 }
             }
@@ -507,7 +507,7 @@ public class AimPlayer : MonoBehaviour
         
         // A shoot press begins a kick or a charge. Releasing the button while a charge is pending,
         // and not yet releasing, fires it through EndShotV2.
-        if (FingerDrag.sInst.ButtonState((playerNo * 4) + 2) == FingerDrag.eButtonStates.EBS_BEGAN)
+        if (FingerDrag.sInst.ButtonState((playerNo * FingerDrag.numButtons) + 2) == FingerDrag.eButtonStates.EBS_BEGAN)
         {
             ShootBall();
         }
@@ -517,7 +517,7 @@ public class AimPlayer : MonoBehaviour
 
         else if (AimGameManager.sInst.useChargeShot || AimGameManager.sInst.useSpecialBar)
         {
-            if (FingerDrag.sInst.ButtonState((playerNo * 4) + 2) != FingerDrag.eButtonStates.EBS_MOVING)
+            if (FingerDrag.sInst.ButtonState((playerNo * FingerDrag.numButtons) + 2) != FingerDrag.eButtonStates.EBS_MOVING)
             {
                 if (chargeShotActive && !chargeReleasing)
                 {
@@ -1103,8 +1103,8 @@ public class AimPlayer : MonoBehaviour
             }
         }
 
-        bool pressing = (FingerDrag.sInst.ButtonState((playerNo * 4) + 0) != FingerDrag.eButtonStates.EBS_OFF ||
-                         FingerDrag.sInst.ButtonState((playerNo * 4) + 1) != FingerDrag.eButtonStates.EBS_OFF);
+        bool pressing = (FingerDrag.sInst.ButtonState((playerNo * FingerDrag.numButtons) + 0) != FingerDrag.eButtonStates.EBS_OFF ||
+                         FingerDrag.sInst.ButtonState((playerNo * FingerDrag.numButtons) + 1) != FingerDrag.eButtonStates.EBS_OFF);
 
         for(int i = 0; i < buttonArrows.Length; ++i)
         {

@@ -65,7 +65,7 @@ public class FingerDrag : MonoBehaviour {
 
 		// Sized for both players' buttons, so valid indices are 0 to 7; SetButtonState and
 		// ButtonState do no range check.
-		buttonState = new FingerDrag.eButtonStates[ FingerDrag.numButtons * 2 ];
+		buttonState = new FingerDrag.eButtonStates[ FingerDrag.numButtons * FingerDrag.numPlayers ];
 	}
 
 	/// <summary>

@@ -191,7 +191,7 @@ namespace Tests
         public void InTheOldModeTheSlidersSetAnimationJumpAndHop()
         {
             Player p = Start();
-            AimGameManager.oldGameMode = 0;
+            AimGameManager.oldGameMode = (int)AimGameManager.eGameMode.EGM_MULTIPLAYER;
             Page(p, 2);
             p.Slider(0, 5);
             p.Slider(1, 500);
