@@ -671,8 +671,6 @@ public class AimGameManager : MonoBehaviour
                     // round.
                     if (round == 0)
                     {
-                        string cost = players[0].currentCostume;
-
                         UnityAnalyticsIntegration.Track("GameStarted1Player", null);
 
                         UnityAnalyticsIntegration.Track("LlamaSelected", new Dictionary<string, object>

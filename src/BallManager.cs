@@ -93,7 +93,7 @@ public class BallManager : MonoBehaviour
             AimGameManager.sInst.players[lastPlayerHit].comboLogger.LogLostPossession();
             AimGameManager.sInst.players[playerNo].comboLogger.LogGainPossession();
         }
-        bool returnValue = (lastPlayerHit != playerNo) && (lastPlayerHit != -1) ? true : false;
+        bool returnValue = (lastPlayerHit != playerNo) && (lastPlayerHit != -1);
         // After a floor touch, a change of kicker does not count.
         if (floorWasLastHit)
         {
@@ -106,7 +106,7 @@ public class BallManager : MonoBehaviour
 
         if (kickPrefab != null)
         {
-            GameObject effect = (GameObject)Instantiate(kickPrefab);
+            GameObject effect = Instantiate(kickPrefab);
             effect.transform.position = transform.position;
         }
 

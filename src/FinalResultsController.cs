@@ -71,7 +71,7 @@ public class FinalResultsController : MonoBehaviour
             case "SendCoinsToCounter":
                 // Sets about one particle per coin over one run: 100 coins over 2 s gives 50 per
                 // second.
-                roundBonusFX.emissionRate = ((float)this.coinsEarned / roundBonusFX.duration);
+                roundBonusFX.emissionRate = (this.coinsEarned / roundBonusFX.duration);
                 roundBonusFX.Play();
                 break;
             case "AddCoinsToTotal":
@@ -85,7 +85,7 @@ public class FinalResultsController : MonoBehaviour
                 coinBonus.SetNumber(2*coinsEarned, 1.5f);
                 break;
             case "SendDoublerCoins":
-                roundBonusFX.emissionRate = ((float)this.coinsEarned / roundBonusFX.duration);
+                roundBonusFX.emissionRate = (this.coinsEarned / roundBonusFX.duration);
                 roundBonusFX.Play();
                 break;
             case "AddDoublerCoinsToTotal":

@@ -1134,7 +1134,7 @@ public class ScreenManager : MonoBehaviour
                 break;
 
             case 3:
-                coinAwardFX.emissionRate = (float)survivalWonTotal / coinAwardFX.duration;
+                coinAwardFX.emissionRate = survivalWonTotal / coinAwardFX.duration;
                 coinAwardFX.Play();
                 survivalWonReportTotal.SetNumber(0, 1.5f);
                 break;

@@ -23,7 +23,7 @@ public class ScrollRectSnapTracker : MonoBehaviour
     {
         // Searches upward from this object, itself included, for a ScrollSnap unless one is
         // already assigned.
-        Transform parentTransform = transform.gameObject.transform;
+        Transform parentTransform = transform;
         alphaAcc = GetComponent<AlphaAccessor>();
 
         // Find a scrollSnap.

@@ -25,7 +25,7 @@ public class TargeterController : MonoBehaviour
 		Global.DebugLog("Root Angle: " + rootAngle);
 
 		Vector2 pagePos = Vector2.zero;
-		Vector2 screenPos = (Vector2) Camera.main.WorldToScreenPoint(pos);
+		Vector2 screenPos = Camera.main.WorldToScreenPoint(pos);
 		RectTransformUtility.ScreenPointToLocalPointInRectangle(
 			canvas.GetComponent<RectTransform>(),
 			screenPos,
