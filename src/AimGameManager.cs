@@ -1471,9 +1471,9 @@ public class AimGameManager : MonoBehaviour
     /// session's stats and starts a new session timer. While playing, it also opens the pause menu
     /// unless that menu is already open.
     /// </summary>
-    void OnApplicationFocus(bool paused)
+    void OnApplicationFocus(bool hasFocus)
     {
-        if (paused)
+        if (hasFocus)
         {
             UnityAnalyticsIntegration.Track("Session", new Dictionary<string, object>
             {

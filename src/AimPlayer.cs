@@ -236,30 +236,30 @@ public class AimPlayer : MonoBehaviour
     public void SetMaterial(bool clear)
     {
         // Apply the texture to the appropriate renderers
-        Texture newMaterial = clear ? null : AimGameManager.sInst.GetLlamaTexture(characterIdx);
+        Texture newTexture = clear ? null : AimGameManager.sInst.GetLlamaTexture(characterIdx);
         SkinnedMeshRenderer[] renderers = __llama.gameObject.GetComponentsInChildren<SkinnedMeshRenderer>(true);
 
-        Global.DebugLogWarning("Setting Llama[" + playerNo + "] texture: " + newMaterial);
+        Global.DebugLogWarning("Setting Llama[" + playerNo + "] texture: " + newTexture);
 
         foreach (SkinnedMeshRenderer r in renderers)
         {
             // Only the first material of each skinned renderer gets the texture. Passing clear
             // sets it to null.
-            r.materials[0].SetTexture("_MainTex", newMaterial);
+            r.materials[0].SetTexture("_MainTex", newTexture);
         }
     }
 
     public static void SetLlamaMaterial(GameObject llama, int characterIdx, bool clear)
     {
         // Apply the texture to the appropriate renderers
-        Texture newMaterial = clear ? null : AimGameManager.sInst.GetLlamaTexture(characterIdx);
+        Texture newTexture = clear ? null : AimGameManager.sInst.GetLlamaTexture(characterIdx);
         SkinnedMeshRenderer[] renderers = llama.gameObject.GetComponentsInChildren<SkinnedMeshRenderer>(true);
 
-        Global.DebugLogWarning("Setting Llama[" + llama.name + "] texture: " + newMaterial);
+        Global.DebugLogWarning("Setting Llama[" + llama.name + "] texture: " + newTexture);
 
         foreach (SkinnedMeshRenderer r in renderers)
         {
-            r.materials[0].SetTexture("_MainTex", newMaterial);
+            r.materials[0].SetTexture("_MainTex", newTexture);
         }
     }
 

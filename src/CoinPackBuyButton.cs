@@ -12,13 +12,13 @@ public class CoinPackBuyButton : MonoBehaviour
     public TextAccessor packCoinCount;
     public ImageAccessor coinImage;
 
-    public void SetButton(string newProductId, string newPackName, string newPackCost, int newPackCountCount, Texture2D image)
+    public void SetButton(string newProductId, string newPackName, string newPackCost, int newPackCoinCount, Texture2D image)
     {
         productId = newProductId;
         // The pack name is a localisation key. The cost string is shown exactly as passed in.
         packName.text = Localization.GetText(newPackName);
         packCost.text = newPackCost;
-        packCoinCount.text = newPackCountCount.ToString();
+        packCoinCount.text = newPackCoinCount.ToString();
         coinImage.image = image;
     }
 

@@ -151,8 +151,8 @@ public class FinalResultsController : MonoBehaviour
         {
             // Rounds the remaining time up: a 10 s duration at 7.2 s gives 2.8 + 0.99, which
             // becomes 3.
-            int i = (int)(Settings.sInst.continueDuration - time + 0.99f);
-            roundLostAdvertButtonText.text = string.Format(Localization.GetText("#FINAL_SURVIVAL_LOST_CONTINUE"), i);
+            int secondsLeft = (int)(Settings.sInst.continueDuration - time + 0.99f);
+            roundLostAdvertButtonText.text = string.Format(Localization.GetText("#FINAL_SURVIVAL_LOST_CONTINUE"), secondsLeft);
         }
     }
 }

@@ -257,7 +257,7 @@ public class IAPManager : MonoBehaviour
         };
 
 
-        Action a = () =>
+        Action onLoggedIn = () =>
         {
             if (playerStatus != IAPStatus.Synced)
             {
@@ -275,13 +275,13 @@ public class IAPManager : MonoBehaviour
             || (realMoneyPurchasesStatus != IAPStatus.Synced) 
             || (titleDataStatus != IAPStatus.Synced))
         {
-            Login(a, onFailure);
+            Login(onLoggedIn, onFailure);
         }
         else
         {
             callStatus = "already synced with server";
             Global.DebugLog(callStatus);
-            a();
+            onLoggedIn();
         }
     }
 
@@ -777,10 +777,10 @@ public class IAPManager : MonoBehaviour
 
             callStatus = "Current Coins: " + Coins;
 
-            foreach (ItemInstance r2 in r.Inventory)
+            foreach (ItemInstance item in r.Inventory)
             {
-                if (!itemsOwned.ContainsKey(r2.ItemId))
-                    itemsOwned.Add(r2.ItemId, true);
+                if (!itemsOwned.ContainsKey(item.ItemId))
+                    itemsOwned.Add(item.ItemId, true);
             }
 
             playerStatus = IAPStatus.Synced;

@@ -94,21 +94,21 @@ public class PlayerSelectSurvival : MonoBehaviour {
 			}
 			break;
 		case 1: //fade out state
-			bool finishedFadeOut = false;
+			bool stillFadingOut = false;
 
 			if(cameoFade != null)
 			{
 				// At a rate of 4 per second, a full fade from 1 to 0 takes a quarter second.
 				cameoFade.alpha = Mathf.Clamp01(cameoFade.alpha - Time.deltaTime * cameoFadeRate);
 				if(cameoFade.alpha != 0)
-					finishedFadeOut = true;
+					stillFadingOut = true;
 			}
 			
 			cameoNameFade.alpha = Mathf.Clamp01(cameoNameFade.alpha - Time.deltaTime * cameoFadeRate);
 			if(cameoNameFade.alpha != 0)
-				finishedFadeOut = true;
+				stillFadingOut = true;
 
-			if(!finishedFadeOut)
+			if(!stillFadingOut)
 				cameoFadeState = 2;
 
 			break;
@@ -123,20 +123,20 @@ public class PlayerSelectSurvival : MonoBehaviour {
 			cameoFadeState = 3;
 			break;
 		case 3: //fade in state
-			bool finishedFadeIn = false;
+			bool stillFadingIn = false;
 
 			if(cameoFade != null)
 			{
 				cameoFade.alpha = Mathf.Clamp01(cameoFade.alpha + Time.deltaTime * cameoFadeRate);
 				if(cameoFade.alpha != 1)
-					finishedFadeIn = true;
+					stillFadingIn = true;
 			}
 
 			cameoNameFade.alpha = Mathf.Clamp01(cameoNameFade.alpha + Time.deltaTime * cameoFadeRate);
 			if(cameoNameFade.alpha != 1)
-				finishedFadeIn = true;
+				stillFadingIn = true;
 
-			if(!finishedFadeIn)
+			if(!stillFadingIn)
 				cameoFadeState = 0;
 
 			break;

@@ -309,13 +309,13 @@ public class ScreenManager : MonoBehaviour
 	/// </summary>
 	public bool IsScreenActive(eScreens scr)
 	{
-        bool see = true;
+        bool interactable = true;
         if (screens[(int)scr].GetComponent<CanvasGroup>() != null)
         {
-            see = screens[(int)scr].GetComponent<CanvasGroup>().interactable;
+            interactable = screens[(int)scr].GetComponent<CanvasGroup>().interactable;
         }
 
-        return screens[(int)scr].activeSelf && see;
+        return screens[(int)scr].activeSelf && interactable;
 	}
 
 	void Update()

@@ -157,11 +157,11 @@ public class SoundManager : MonoBehaviour
 		}
 	}
 
-	public bool DoesSoundExist(string testSounnd)
+	public bool DoesSoundExist(string testSound)
 	{
-		testSounnd = testSounnd.ToUpper();
+		testSound = testSound.ToUpper();
 		AudioSource s;
-		return audioSet.TryGetValue(testSounnd, out s);
+		return audioSet.TryGetValue(testSound, out s);
 	}
 
 	public bool IsSoundPlaying(string sound)
@@ -233,11 +233,11 @@ public class SoundManager : MonoBehaviour
 
 	public void StopAllSounds()
 	{
-		foreach(AudioSource allSounds in audioSet.Values)
+		foreach(AudioSource source in audioSet.Values)
 		{
-			if (allSounds)
+			if (source)
 			{
-				allSounds.Stop();
+				source.Stop();
 			}
 			else
 			{

@@ -101,7 +101,7 @@ public class SurvivalSetup : MonoBehaviour
 			total += elements[idx].weight;
 		}
 
-		float recipient = Random.Range(0, total);
+		float roll = Random.Range(0, total);
 		total = 0;
 		int r = -1;
 		for (int idx=0; idx < elements.Length; idx++)
@@ -109,7 +109,7 @@ public class SurvivalSetup : MonoBehaviour
 			total +=  elements[idx].weight;
 	    	// The float Range includes total, and >= lets a roll equal to it still match the last
 	    	// element. With all weights zero, the first element is chosen.
-	    	if (total >= recipient)
+	    	if (total >= roll)
 	    	{
 	      		r = idx;
 	      		break;

@@ -13,10 +13,10 @@ public class TileRawImage : MonoBehaviour {
 		
 		// UV width is the rect aspect times the texture height-to-width ratio. A 400x100 rect with
 		// a 64x64 texture gives 4 repeats, while the UV height is kept.
-		float tileY = (GetComponent<RawImage>().rectTransform.rect.width / GetComponent<RawImage>().rectTransform.rect.height);
-	    tileY*= textHeight/textWidth;
+		float uvWidth = (GetComponent<RawImage>().rectTransform.rect.width / GetComponent<RawImage>().rectTransform.rect.height);
+	    uvWidth*= textHeight/textWidth;
 				
-		GetComponent<RawImage>().uvRect = new Rect(0f,0f,tileY,GetComponent<RawImage>().uvRect.height);
+		GetComponent<RawImage>().uvRect = new Rect(0f,0f,uvWidth,GetComponent<RawImage>().uvRect.height);
 	}
 	
 	
