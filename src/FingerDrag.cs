@@ -103,7 +103,7 @@ public class FingerDrag : MonoBehaviour {
 		buttonDownTimeHistory = new float[buttons.Length,2];
 		buttonUpTimeHistory = new float[buttons.Length,2];
 		// One handler for the mouse at slot 0, then one per touch at fingerId+1, so maxFingers
-		// must exceed the highest fingerId in use.
+		// must be at least the highest fingerId in use plus 2.
 		for ( int i=0; i < maxFingers; i++ )
 			fingers[i] = new FingerDragHandler( this );
 	}

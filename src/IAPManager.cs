@@ -668,7 +668,7 @@ public class IAPManager : MonoBehaviour
     #endregion
 
 
-    #region Private Platfab Methods
+    #region Private PlayFab Methods
 
     private void NotLoggedInMessage(System.Action<PlayFabError> onFailure)
     {

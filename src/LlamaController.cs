@@ -232,7 +232,8 @@ public class LlamaController : MonoBehaviour
 				{
 					switch(state)
 					{
-						// A hold during a kick is ignored until the state leaves the kick.
+						// A hold that starts during a kick never charges: it is already marked held, so it is
+						// not retried, and its release still counts as a hold release.
 						case eLlamaState.ELS_FORWARD_KICK:
 						case eLlamaState.ELS_REAR_KICK:
 						{

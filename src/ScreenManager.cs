@@ -294,8 +294,8 @@ public class ScreenManager : MonoBehaviour
         switch (newScreen)
         {
             case eScreens.ES_MAIN_MENU:
-                // Returning to the main menu clears any pending forced start and fades the
-                // darkener to alpha 1.
+                // Returning to the main menu clears any pending forced start and runs the
+                // darkener's animator set 1 with zero duration.
                 AimGameManager.sInst.forceGameStart = false;
                 mainMenuDarkener.StartAnimator(1, LinearAnimator.eAnimateAxis.EAA_ALPHA, 0.0f);
                 SoundManager.sInst.PlayMusic("LL_Menu_Music");
@@ -1093,7 +1093,7 @@ public class ScreenManager : MonoBehaviour
         arenaText.text = Localization.GetText(arenaData.itemDescription);
 
         // round is zero-based, so round 0 is displayed as 1. SurvivalSetup.rounds is indexed with
-        // the same zero-based value, past the end the last round's, as SetCurrentRound does.
+        // the same zero-based value, using the last round past the end, as SetCurrentRound does.
         roundNoText.text = (round + 1).ToString();
 
         roundInfoText.text = string.Format(Localization.GetText("#SURVIVAL_GOAL"), sheepGoal);

@@ -7,7 +7,7 @@ public class TextLocalisor : MonoBehaviour {
 
 	public void Set()
 	{
-		// Overwrites the text on every call. Nothing calls this automatically.
+		// Overwrites the text on every call. Localization.LocaliseText calls it.
 		GetComponent<TextAccessor>().text = Localization.GetText(stringTag);
 	}
 
